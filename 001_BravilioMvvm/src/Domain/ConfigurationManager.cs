@@ -1,0 +1,853 @@
+using Bravilio.Mvvm.Configuration;
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Threading.Tasks;
+using System.Xml;
+namespace Bravilio.Mvvm.Domain
+{
+	public partial class ConfigurationManager : Window
+	{
+		public struct Setting
+		{
+			public string ID;
+
+			public string OptionID;
+
+			public List<SettingAddrNValues> LstStngAddrNValues;
+
+			public List<SettingValue> ValueOnChange;
+
+			public Setting(string optionID, string ID, List<SettingAddrNValues> lstSTAddrNvals, List<SettingValue> valOnChange)
+			{
+				OptionID = optionID;
+				this.ID = ID;
+				LstStngAddrNValues = lstSTAddrNvals;
+				ValueOnChange = valOnChange;
+			}
+		}
+
+		public struct DefaultControls
+		{
+			public string DataContext;
+
+			public List<Control> Controls;
+
+			public DefaultControls(string data, List<Control> ctrls)
+			{
+				DataContext = data;
+				Controls = ctrls;
+			}
+		}
+
+		public struct CurrentControlSetting
+		{
+			public string ChkBoxCntrlDataContext;
+
+			public string DataContext;
+
+			public DefaultControls DefaultCtrl;
+
+			public Control CurrentCtrl;
+
+			public CurrentControlSetting(string data, string cntrlData, DefaultControls defCtrl, Control cntrl)
+			{
+				DataContext = data;
+				ChkBoxCntrlDataContext = cntrlData;
+				DefaultCtrl = defCtrl;
+				CurrentCtrl = cntrl;
+			}
+		}
+
+		private static ConfigurationManager singleton;
+
+		private int configOutputTabSelectedIndex;
+
+		public string[] ConfigExcepModes = new string[1] { "oCommunicationMode" };
+
+		public string[] ConfigPSDiffTabStrings = new string[0];
+
+		private TreeView ConfigurationTree;
+
+		private XmlDocument docLocale = new XmlDocument();
+
+		private string UiCulture = "en-US";
+
+		private Dictionary<TreeViewItem, string> _configurationTreeControls = new Dictionary<TreeViewItem, string>();
+
+		private Dictionary<string, GroupBox> _configGroupBoxControls = new Dictionary<string, GroupBox>();
+
+		private Dictionary<string, CurrentControlSetting> _configCurrDisplaySettings = new Dictionary<string, CurrentControlSetting>();
+
+		internal List<DependencyItems> _configDependencyItems = new List<DependencyItems>();
+
+		private Window owner;
+
+		private bool IsCurrConfigFileStngs;
+
+		private bool PrefixDoSplit;
+
+		private bool SuffixDoSplit;
+
+		private List<Control> _initStartUpSelection = new List<Control>();
+
+		private Dictionary<string, DefaultControls> _configXMLDefaultControls = new Dictionary<string, DefaultControls>();
+
+		private Dictionary<string, DefaultControls> _configReaderDefaultControls = new Dictionary<string, DefaultControls>();
+
+		private Dictionary<string, DefaultControls> _configReaderCurrentControls = new Dictionary<string, DefaultControls>();
+
+		private Dictionary<string, List<Control>> _configAllControls = new Dictionary<string, List<Control>>();
+
+		private Dictionary<int, string> _regReaderDefaults = new Dictionary<int, string>();
+
+		private Dictionary<int, string> _regReaderCurrent = new Dictionary<int, string>();
+
+		private Dictionary<int, string> _fileDefaultSettings = new Dictionary<int, string>();
+
+		private Dictionary<int, string> _fileSettings = new Dictionary<int, string>();
+
+		private Dictionary<int, string> _fileCommandQDiffStngs = new Dictionary<int, string>();
+
+		private bool ShowConfigChangeMsgBox = true;
+
+		private List<string> configPrefixList = new List<string>();
+
+		private List<string> configSuffixList = new List<string>();
+
+		private bool IsXMLCurrentDefault = true;
+
+		private bool PrefixSelected = true;
+
+		private Dictionary<string, SliderControl> _configSliderDecNMultiplier = new Dictionary<string, SliderControl>();
+
+		private Dictionary<int, List<string>> _configCombinedBitValues = new Dictionary<int, List<string>>();
+
+		private List<RadioButton> _configXMLFileCtrls = new List<RadioButton>();
+
+		private int _configXMLFileCtrlSelIndex = -1;
+
+		private Dictionary<int, string> _copyOffileSettings = new Dictionary<int, string>();
+
+		private Dictionary<AdditionalSettings, string> _additionalStngs = new Dictionary<AdditionalSettings, string>();
+
+		private bool DisplayDefault = true;
+
+		private List<ConfigPSListItem> configDefPSList = new List<ConfigPSListItem>();
+
+		private ConfigGetSettingsState GetConfigState;
+
+		private ConfigReaderStngQuery configStngQuery;
+
+		private bool SupportConfigXMLFound;
+
+		private bool IsGetFromReader;
+
+		private bool GetConfigFromReaderInProgress;
+
+		private ConfigReaderDefPSStatus _configDefPSStatus;
+
+		private Dictionary<string, List<Setting>> _configReader8200Settings = new Dictionary<string, List<Setting>>();
+
+		private Dictionary<string, string> _fileSettings8200 = new Dictionary<string, string>();
+
+		private StackPanel configDifferenceFrmDefault;
+
+		private Button ConfigReaderSelection = new Button();
+
+		private List<CodeDevice> _CodeDevice = new List<CodeDevice>();
+
+		private bool _interfaceActionsIsDownloadingConfiguration = false;
+
+		private int SelectedIndex = 0;
+
+		public StackPanel SelectedItem
+		{
+			get;
+			private set;
+		}
+
+		internal List<DependencyItems> GetConfigDependencyItems
+		{
+			get
+			{
+				return _configDependencyItems;
+			}
+			set
+			{
+				_configDependencyItems = value;
+			}
+		}
+
+		private ConfigurationManager()
+		{
+			ConfigurationTree = new TreeView();
+			currentViewSelectedItem.Items.Add(configOutputTextFormat);
+		}
+
+		/// <summary>
+		/// Double-checked locking: the unlocked null test skips the lock once the instance exists,
+		/// and the second test inside the lock stops two threads that both saw null from each
+		/// creating a manager.
+		/// </summary>
+		public static ConfigurationManager GetManager()
+		{
+			if (singleton == null)
+			{
+				lock (locket)
+				{
+					if (singleton == null)
+					{
+						singleton = new ConfigurationManager();
+					}
+				}
+				return singleton;
+			}
+			return singleton;
+		}
+
+		internal async Task LoadReaderConfigSettings8200(int valueNeededForSelectedIndex)
+		{
+			CodeDevice device = CurrentDeviceSingleton.Single;
+			_configXMLFileCtrlSelIndex = valueNeededForSelectedIndex;
+			device.GetConfigSettings = true;
+			device.TerminalSendData("CFG");
+			// Polls the event every 100 ms and yields 200 ms between polls, so the UI thread stays
+			// responsive while the device answers "CFG". There is no timeout: if the event is
+			// never signalled, the method does not continue.
+			while (!autoEvent.WaitOne(100))
+			{
+				await Task.Delay(200);
+			}
+			// Query state and the GetConfigSettings flag are reset only after the answer arrives,
+			// so incoming data is treated as configuration until then.
+			configStngQuery = ConfigReaderStngQuery.None;
+			device.GetConfigSettings = false;
+			ConfigUpdate8200ReaderCurrentCtrls();
+			ConfigUpdateUI8200();
+			ConfigurationFactory.LoadPrefixAndSuffix(configPrefixList, configSuffixList, DoSplitOnPrefixSuffix: true, LoadConfigInCBs: true, Loading8200: false);
+			SelectedItem = configDifferenceFrmDefault;
+			AppStateLabel.Text = ResourceLibrary.LocalResources.MainWindowRes.StausGetConfigSuccess;
+		}
+
+		private void ConfigReaderSelection_SelectionChanged(object sender, SelectionChangedEventArgs e)
+		{
+			try
+			{
+				ConfigReaderSelectionChanged(((ComboBoxItem)e.AddedItems[0]).DataContext);
+			}
+			catch (Exception ex)
+			{
+				MessageBox.Show(ex.Message);
+			}
+		}
+
+		internal void ConfigReaderSelectionChanged(object dataContext)
+		{
+			try
+			{
+				XmlNodeList xmlNodeList = (XmlNodeList)dataContext;
+				if (CurrentView != null)
+				{
+					ConfigurationTree = CurrentView;
+				}
+				// Every cache keyed on the previous definition is cleared before the tree is
+				// rebuilt. Otherwise controls and settings from another reader model would mix
+				// with the new ones.
+				ConfigurationTree.Items.Clear();
+				_configurationTreeControls.Clear();
+				ConfigurationOptions.Children.Clear();
+				_configGroupBoxControls.Clear();
+				_configXMLDefaultControls.Clear();
+				_configReaderDefaultControls.Clear();
+				_configReaderCurrentControls.Clear();
+				_configAllControls.Clear();
+				_configSliderDecNMultiplier.Clear();
+				currentViewSelectedItem.Items.Clear();
+				ConfigClearPSListBoxItems(ConfigPSState.Both);
+				_fileDefaultSettings.Clear();
+				_fileCommandQDiffStngs.Clear();
+				_fileSettings.Clear();
+				_configReader8200Settings.Clear();
+				foreach (XmlNode item2 in xmlNodeList)
+				{
+					// Any node whose name contains "category" becomes a top-level node. Its
+					// subcategory children become child nodes, and each item stores its own
+					// OuterXml for building its option page later.
+					if (item2.Name.Contains("category"))
+					{
+						TreeViewItem treeViewItem = new TreeViewItem();
+						treeViewItem.Header = GetConfigStringLocale(item2.Attributes["ID"].Value, ConfigSettingsLocale.Text, AppendDefChars: false);
+						treeViewItem.ToolTip = treeViewItem.Header;
+						treeViewItem.Selected += ConfigurationTreeNode_Selected;
+						ConfigurationTree.Items.Add(treeViewItem);
+						_configurationTreeControls.Add(treeViewItem, item2.OuterXml);
+						XmlNodeList xmlNodeList2 = item2.SelectNodes("./subcategory");
+						if (xmlNodeList2.Count > 0)
+						{
+							foreach (XmlNode item3 in xmlNodeList2)
+							{
+								TreeViewItem treeViewItem2 = new TreeViewItem();
+								treeViewItem2.Header = GetConfigStringLocale(item3.Attributes["ID"].Value, ConfigSettingsLocale.Text, AppendDefChars: false);
+								treeViewItem2.ToolTip = treeViewItem2.Header;
+								treeViewItem2.Selected += ConfigurationTreeNode_Selected;
+								treeViewItem.Items.Add(treeViewItem2);
+								_configurationTreeControls.Add(treeViewItem2, item3.OuterXml);
+								// Selecting each node as it is added builds its page. The final
+								// selection of the first top-level node decides which page is
+								// shown at the end.
+								treeViewItem2.IsSelected = true;
+							}
+						}
+						treeViewItem.IsSelected = true;
+					}
+				}
+				if (ConfigurationTree.Items.Count > 0)
+				{
+					((TreeViewItem)ConfigurationTree.Items[0]).IsSelected = true;
+				}
+			}
+			catch (Exception ex)
+			{
+				MessageBox.Show(ex.Message + " ConfigReaderSelectionChanged");
+			}
+		}
+
+		public void LoadConfigurationTree(CodeDevice reader)
+		{
+			try
+			{
+				if (reader == null)
+				{
+					return;
+				}
+				// SerialPort8200 devices are not set up through this path.
+				if (reader.DeviceType == CommunicationMode.SerialPort8200)
+				{
+					return;
+				}
+				// A closed or disallowed reader goes on only when its model and firmware are
+				// already known. Only an allowed one is then marked open and selected.
+				if (!reader.IsOpen || !reader.IsAllowed)
+				{
+					if (string.IsNullOrEmpty(reader.ModelName) || string.IsNullOrEmpty(reader.ApplicationFirmwareVersion))
+					{
+						return;
+					}
+					if (reader.IsAllowed)
+					{
+						reader.IsOpen = true;
+						reader.IsSelected = true;
+					}
+				}
+				// Turning the mode off and on again before refreshing makes the reader report its
+				// model and firmware when they are still empty.
+				if (string.IsNullOrEmpty(reader.ModelName) || string.IsNullOrEmpty(reader.ApplicationFirmwareVersion))
+				{
+					reader.SwitchMode(DoSwitch: false);
+					reader.SwitchMode(DoSwitch: true);
+					reader.RefreshReaderInfo();
+				}
+				if (_configXMLFileCtrls.Count > 0)
+				{
+					if (reader == null)
+					{
+						return;
+					}
+					int num = 0;
+					string text = reader.ModelName + "_" + reader.ApplicationFirmwareVersion;
+					System.Version zero = new System.Version();
+					foreach (RadioButton configXMLFileCtrl in _configXMLFileCtrls)
+					{
+						// An exact model and firmware match wins at once. Setting num to -1 marks
+						// that the button is already checked, so the fallback selection below is
+						// skipped.
+						if (configXMLFileCtrl.ToolTip.Equals(text))
+						{
+							configXMLFileCtrl.IsChecked = true;
+							num = -1;
+							break;
+						}
+						// A CR900FD reader falls back to the CR900 definition, because no
+						// definition carries the CR900FD name in its content.
+						if (configXMLFileCtrl.Content.Equals("CR900") && reader.ModelName.Equals("CR900FD"))
+						{
+							num = _configXMLFileCtrls.IndexOf(configXMLFileCtrl);
+						}
+						else if (configXMLFileCtrl.Content.Equals(reader.ModelName))
+						{
+							// The firmware version is whatever follows "Model_" in the tooltip.
+							// For content "CR950" and tooltip "CR950_1.2.3", the substring starts
+							// at index 6 and yields "1.2.3".
+							System.Version version = new System.Version().VersionExtensionMethod(configXMLFileCtrl.ToolTip.ToString().Substring(configXMLFileCtrl.Content.ToString().Length + 1));
+							// Keeps the highest version seen for this model. Since zero starts as
+							// 0.0, a definition whose version parses no higher than 0.0 is never
+							// picked by this branch.
+							if (version > zero)
+							{
+								zero = version;
+								num = _configXMLFileCtrls.IndexOf(configXMLFileCtrl);
+							}
+						}
+					}
+					if (num != -1)
+					{
+						// Setting IsChecked to true on a button that is already checked raises no
+						// Checked event, so the previous output text is removed here instead.
+						if (_configXMLFileCtrls[num].IsChecked == true)
+						{
+							ConfigRemoveAllFromOutputTextTab(null, RemoveOnSingleCheck: true);
+						}
+						_configXMLFileCtrls[num].IsChecked = true;
+						_configXMLFileCtrlSelIndex = num;
+					// The selected index is passed together with the list, so the loader works on
+					// the same button that was just checked.
+					List<RadioButton> controls = _configXMLFileCtrls;
+						ConfigurationFactory.LoadReaderConfigSettings8200(CurrentDeviceSingleton.Single, controls, _configXMLFileCtrlSelIndex);
+					}
+					// The reader selection stays enabled only while current settings come from a
+					// configuration file.
+					ConfigReaderSelection.IsEnabled = (IsCurrConfigFileStngs ? true : false);
+				}
+				else
+				{
+					// Every *.xml file under the executable's folder, subfolders included, whose
+					// path contains "conf_cr" counts as a device definition. One radio button is
+					// made per file.
+					IEnumerable<string> source = from @file in Directory.GetFiles(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\", "*.xml", SearchOption.AllDirectories)
+						where @file.Contains("conf_cr")
+						select @file;
+					IEnumerable<string> enumerable = source.Select((string @file) => @file);
+					_configXMLFileCtrls.Clear();
+					foreach (string file in enumerable)
+					{
+						XmlDocument xmlDocument = new XmlDocument();
+						TreeView treeView = new TreeView();
+						treeView.Width = ConfigurationTree.MinHeight;
+						new StackPanel();
+						new Dictionary<TreeViewItem, string>();
+						xmlDocument.Load(file);
+						xmlDocument.PreserveWhitespace = false;
+						XmlNodeList xmlNodeList = xmlDocument.SelectNodes("/configTab/config");
+						// Every definition file must have /configTab/config with a reader
+						// attribute and an fwVersion text node. Otherwise a null reference ends
+						// the whole scan in the catch below, and files not yet read get no button.
+						string value = xmlDocument.SelectSingleNode("/configTab/config").Attributes["reader"].Value;
+						string value2 = xmlDocument.SelectSingleNode("/configTab/config/fwVersion/text()").Value;
+						RadioButton radioButton = new RadioButton();
+						radioButton.Content = value;
+						radioButton.MinWidth = 70.0;
+						radioButton.Margin = new Thickness(0.0, 0.0, 0.0, 5.0);
+						// The tooltip holds "Model_Firmware". LoadConfigurationTree matches on it
+						// and parses the version back out of it, so the format must stay the same
+						// in both places.
+						radioButton.ToolTip = value + "_" + value2;
+						// Only the children of the first config element are kept.
+						// ConfigReaderSelectionChanged casts this DataContext back to XmlNodeList.
+						radioButton.DataContext = xmlNodeList[0].ChildNodes;
+						radioButton.GroupName = "ConfigXML";
+						radioButton.Checked += ConfigXMLCtrlRdBtnSettingChanged;
+						_configXMLFileCtrls.Add(radioButton);
+					}
+				}
+			}
+			catch (Exception ex)
+			{
+				MessageBox.Show(ex.Message);
+			}
+		}
+
+		private string GetConfigStringLocale(string valID, ConfigSettingsLocale IDType, bool AppendDefChars)
+		{
+			try
+			{
+				// The locale file is loaded only once. A later change of UiCulture has no effect
+				// while the document is loaded.
+				if (docLocale.DocumentElement == null)
+				{
+					string directoryName = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
+					// "en-US" is treated as "en", and its file sits next to the executable. Other
+					// cultures are read from a "<culture>-<culture>" subfolder.
+					if (UiCulture == "en" || UiCulture == "en-US")
+					{
+						if (UiCulture == "en-US")
+						{
+							UiCulture = "en";
+						}
+						docLocale.Load(directoryName + "\\conf_lang_" + UiCulture + ".xml");
+					}
+					else
+					{
+						docLocale.Load(directoryName + "\\" + UiCulture + "-" + UiCulture + "\\conf_lang_" + UiCulture + ".xml");
+					}
+					docLocale.PreserveWhitespace = false;
+					docLocale.SelectNodes("/ConfigTabLocalization");
+				}
+				// The IDType picks the child element to read: outputText, outputTextChecked,
+				// outputTextUnchecked, defaultText or toolTip. Text and any other value read the
+				// text element.
+				string xpath = ((IDType != ConfigSettingsLocale.Text) ? ((IDType == ConfigSettingsLocale.OutputText) ? ("//language[@culture='" + UiCulture + "']//*[@ID='" + valID + "']//outputText//text()") : ((IDType == ConfigSettingsLocale.OutputTextChecked) ? ("//language[@culture='" + UiCulture + "']//*[@ID='" + valID + "']//outputTextChecked//text()") : ((IDType == ConfigSettingsLocale.OutputTextUnchecked) ? ("//language[@culture='" + UiCulture + "']//*[@ID='" + valID + "']//outputTextUnchecked//text()") : ((IDType == ConfigSettingsLocale.DefaultText) ? ("//language[@culture='" + UiCulture + "']//*[@ID='" + valID + "']//defaultText//text()") : ((IDType == ConfigSettingsLocale.ToolTip) ? ("//language[@culture='" + UiCulture + "']//*[@ID='" + valID + "']//toolTip//text()") : ("//language[@culture='" + UiCulture + "']//*[@ID='" + valID + "']//text//text()")))))) : ("//language[@culture='" + UiCulture + "']//*[@ID='" + valID + "']//text//text()"));
+				XmlNode xmlNode = docLocale.SelectSingleNode(xpath);
+				if (xmlNode != null)
+				{
+					if (!AppendDefChars)
+					{
+						return xmlNode.Value.Trim();
+					}
+					// With AppendDefChars the string is wrapped as a suffix, so "Baud" becomes "
+					// (Baud)". A missing entry, or any error, returns null.
+					return " (" + xmlNode.Value.Trim() + ")";
+				}
+			}
+			catch (Exception ex)
+			{
+				MessageBox.Show(ex.Message);
+				return null;
+			}
+			return null;
+		}
+
+		private List<Setting> GetConfigItemSettings(string optionID, string ID, XmlNode node)
+		{
+			List<Setting> list = new List<Setting>();
+			List<SettingAddrNValues> list2 = new List<SettingAddrNValues>();
+			try
+			{
+				// Register elements are used if any exist, otherwise command elements. The key is
+				// the address text, or the mnemonic text if there is no address.
+				XmlNodeList xmlNodeList = node.SelectNodes("register");
+				if (xmlNodeList.Count == 0)
+				{
+					xmlNodeList = node.SelectNodes("command");
+				}
+				foreach (XmlNode item in xmlNodeList)
+				{
+					_ = string.Empty;
+					string address = null;
+					XmlNode xmlNode = item.SelectSingleNode("address/text()");
+					if (xmlNode == null)
+					{
+						xmlNode = item.SelectSingleNode("mnemonic/text()");
+					}
+					if (xmlNode != null)
+					{
+						address = xmlNode.Value;
+					}
+					XmlNodeList xmlNodeList2 = item.SelectNodes("*[not(self::address)]");
+					if (xmlNodeList2.Count == 0)
+					{
+						xmlNodeList2 = item.SelectNodes("*[not(self::mnemonic)]");
+					}
+					List<SettingValue> list3 = new List<SettingValue>();
+					foreach (XmlNode item2 in xmlNodeList2)
+					{
+						foreach (XmlAttribute attribute in item2.Attributes)
+						{
+							if (attribute.Value.Contains("#"))
+							{
+								// A "#" value is decimal and is rewritten as hex, so "#255"
+								// becomes "FF". The attribute inside the XML node itself is
+								// changed, so a later pass over the same node sees "FF" and no
+								// "#".
+								attribute.Value = int.Parse(attribute.Value.Substring(1)).ToString("X");
+							}
+							// A bitRangeValue is stored under the name bitValue. Every attribute
+							// of a matchValue element is stored under "matchValue".
+							if (attribute.Name.CompareTo(ConfigSettingsValueType.bitRangeValue.ToString()) == 0)
+							{
+								list3.Add(new SettingValue(ConfigSettingsValueType.bitValue.ToString(), attribute.Value));
+							}
+							else if (item2.Name == "matchValue")
+							{
+								list3.Add(new SettingValue(item2.Name, attribute.Value));
+							}
+							else
+							{
+								list3.Add(new SettingValue(attribute.Name, attribute.Value));
+							}
+						}
+					}
+					// The kind of entry comes from the name of the first non-address child. If no
+					// such child exists, this indexing throws and the catch returns an empty list.
+					SettingAddrNValues item3 = new SettingAddrNValues(address, xmlNodeList2[0].Name, list3);
+					list2.Add(item3);
+				}
+				XmlNodeList xmlNodeList3 = node.SelectNodes("keyboardProfile");
+				List<SettingValue> valOnChange = new List<SettingValue>();
+				foreach (XmlNode item4 in xmlNodeList3)
+				{
+					string text = string.Empty;
+					XmlNode xmlNode2 = item4.SelectSingleNode("languageName/text()");
+					if (xmlNode2 != null)
+					{
+						text = xmlNode2.Value;
+					}
+					// The name is always "languageName". When that element is absent, xmlNode2 is
+					// null and this line throws.
+					valOnChange.Add(new SettingValue(xmlNode2.ParentNode.Name, text));
+				}
+				Setting item5 = new Setting(optionID, ID, list2, valOnChange);
+				list.Add(item5);
+			}
+			catch (Exception ex)
+			{
+				MessageBox.Show(ex.Message);
+			}
+			return list;
+		}
+
+		private List<Setting> GetConfigItemSelectionReg(XmlNode node, string optionID)
+		{
+			List<Setting> list = new List<Setting>();
+			List<SettingAddrNValues> list2 = new List<SettingAddrNValues>();
+			try
+			{
+				XmlNodeList xmlNodeList = node.SelectNodes("selectionRegister");
+				if (xmlNodeList.Count == 0)
+				{
+					xmlNodeList = node.SelectNodes("selectionCommand");
+				}
+				foreach (XmlNode item in xmlNodeList)
+				{
+					_ = string.Empty;
+					string text = null;
+					XmlNode xmlNode = item.SelectSingleNode("address/text()");
+					if (xmlNode == null)
+					{
+						xmlNode = item.SelectSingleNode("mnemonic/text()");
+					}
+					if (xmlNode != null)
+					{
+						text = xmlNode.Value;
+					}
+					XmlNodeList xmlNodeList2 = item.SelectNodes("*[not(self::address)]");
+					if (xmlNodeList2.Count == 0)
+					{
+						xmlNodeList2 = item.SelectNodes("*[not(self::mnemonic)]");
+					}
+					foreach (XmlNode item2 in xmlNodeList2)
+					{
+						List<SettingValue> list3 = new List<SettingValue>();
+						foreach (XmlAttribute attribute in item2.Attributes)
+						{
+							if (attribute.Value.Contains("#"))
+							{
+								attribute.Value = int.Parse(attribute.Value.Substring(1)).ToString("X");
+							}
+							if (attribute.Name.CompareTo(ConfigSettingsValueType.defaultValue.ToString()) == 0)
+							{
+								// When reader defaults replace the XML defaults, the default value
+								// for this hex address comes from the reader. Parsing needs the
+								// key to be hex text, so a mnemonic that is not hex throws.
+								if (!IsXMLCurrentDefault && _regReaderDefaults.ContainsKey(int.Parse(text, NumberStyles.HexNumber)))
+								{
+									list3.Add(new SettingValue(ConfigSettingsValueType.value.ToString(), _regReaderDefaults[int.Parse(text, NumberStyles.HexNumber)]));
+								}
+								else
+								{
+									list3.Add(new SettingValue(ConfigSettingsValueType.value.ToString(), attribute.Value));
+								}
+							}
+							else
+							{
+								if (attribute.Name.CompareTo(ConfigSettingsValueType.bitValue.ToString()) == 0 && !IsXMLCurrentDefault && _regReaderDefaults.ContainsKey(int.Parse(text, NumberStyles.HexNumber)))
+								{
+									attribute.Value = _regReaderDefaults[int.Parse(text, NumberStyles.HexNumber)];
+								}
+								list3.Add(new SettingValue(attribute.Name, attribute.Value));
+							}
+						}
+						// Only defaultValue and defaultBitValue children produce entries. Other
+						// children are read but dropped.
+						switch (item2.Name)
+						{
+						case "defaultValue":
+							list2.Add(new SettingAddrNValues(text, ConfigSettingsValueType.value.ToString(), list3));
+							break;
+						case "defaultBitValue":
+							list2.Add(new SettingAddrNValues(text, ConfigSettingsValueType.bitCommand.ToString(), list3));
+							break;
+						}
+					}
+				}
+				XmlNodeList xmlNodeList3 = node.SelectNodes("selectionFile");
+				List<SettingValue> list4 = new List<SettingValue>();
+				foreach (XmlNode item3 in xmlNodeList3)
+				{
+					string text2 = string.Empty;
+					XmlNode xmlNode2 = item3.SelectSingleNode("languageName/text()");
+					if (xmlNode2 != null)
+					{
+						text2 = xmlNode2.Value;
+					}
+					list4.Add(new SettingValue(xmlNode2.ParentNode.Name, text2));
+				}
+				Setting item4 = new Setting(null, null, list2, list4);
+				list.Add(item4);
+				// Entries that share an address are recorded as bit values combined into one
+				// register.
+				ConfigCheckForCombinedBitValues(list2);
+			}
+			catch (Exception ex)
+			{
+				MessageBox.Show(ex.Message);
+			}
+			return list;
+		}
+
+		/// <summary>
+		/// For each pair of entries with the same address, the first entry's bitValue starts the
+		/// list and the second's is appended. With three entries at one address, the later ones can
+		/// be added more than once. Both entries need a bitValue, and the address must be hex.
+		/// </summary>
+		private void ConfigCheckForCombinedBitValues(List<SettingAddrNValues> LstStngAddrNvals)
+		{
+			try
+			{
+				if (LstStngAddrNvals.Count <= 1)
+				{
+					return;
+				}
+				for (int i = 0; i < LstStngAddrNvals.Count; i++)
+				{
+					for (int j = i + 1; j < LstStngAddrNvals.Count; j++)
+					{
+						if (!(LstStngAddrNvals[i].Address == LstStngAddrNvals[j].Address))
+						{
+							continue;
+						}
+						new List<string>();
+						// The list is created only the first time an address is seen. The append
+						// below relies on i and j having the same address.
+						if (!_configCombinedBitValues.ContainsKey(int.Parse(LstStngAddrNvals[i].Address, NumberStyles.HexNumber)))
+						{
+							List<string> value = new List<string>
+							{
+								LstStngAddrNvals[i].Values.Find((SettingValue x) => x.Name == "bitValue").Value
+							};
+							_configCombinedBitValues.Add(int.Parse(LstStngAddrNvals[i].Address, NumberStyles.HexNumber), value);
+						}
+						_configCombinedBitValues[int.Parse(LstStngAddrNvals[j].Address, NumberStyles.HexNumber)].Add(LstStngAddrNvals[j].Values.Find((SettingValue x) => x.Name == "bitValue").Value);
+					}
+				}
+			}
+			catch (Exception ex)
+			{
+				MessageBox.Show(ex.Message + " ConfigCheckForCombinedBitValues");
+			}
+		}
+
+		private bool IsConfigCombinedBitValue(int address, string bitValue)
+		{
+			try
+			{
+				if (_configCombinedBitValues.ContainsKey(address))
+				{
+					foreach (string item in _configCombinedBitValues[address])
+					{
+						if (item == bitValue)
+						{
+							return true;
+						}
+					}
+				}
+			}
+			catch (Exception ex)
+			{
+				MessageBox.Show(ex.Message + " ConfigIsCombinedBitValue");
+			}
+			return false;
+		}
+
+		private void ConfigurationTreeNode_Selected(object sender, RoutedEventArgs e)
+		{
+				try
+				{
+					TreeViewItem treeViewItem = (TreeViewItem)sender;
+					if (treeViewItem.Header.ToString().CompareTo(ResourceLibrary.LocalResources.MainWindowRes.ConfigCustomPrefixNSuffix) == 0)
+					{
+						ConfigurationOptionsView.Visibility = Visibility.Collapsed;
+						PrefixAndSuffixView.Visibility = Visibility.Visible;
+						CheckForConfigDefPrefixSuffix(treeViewItem);
+					}
+					else
+					{
+						PrefixAndSuffixView.Visibility = Visibility.Collapsed;
+						ConfigurationOptionsView.Visibility = Visibility.Visible;
+						string value = _configurationTreeControls[treeViewItem];
+						// Selected is a routed event that also reaches parent items. Only the item
+						// that is actually selected builds the page.
+						if (!treeViewItem.IsSelected)
+						{
+							return;
+						}
+						ConfigurationOptions.Children.Clear();
+						if (value.Length > 0)
+						{
+							XmlDocument xmlDocument = new XmlDocument();
+							xmlDocument.Load(new StringReader(value));
+							XmlNodeList xmlNodeList = xmlDocument.SelectNodes("/" + xmlDocument.DocumentElement.Name + "/groupBox");
+							GroupBox groupBox = new GroupBox();
+							groupBox.Margin = new Thickness(0.0, 0.0, 0.0, 6.0);
+							foreach (XmlNode item in xmlNodeList)
+							{
+								// Each groupBox is named "Top" unless it has a groupBoxName. The
+								// same GroupBox instance is reused for every groupBox node.
+								groupBox.Name = "Top";
+								if (item.Attributes.Count > 0 && item.Attributes["groupBoxName"] != null)
+								{
+									groupBox.Name = item.Attributes["groupBoxName"].Value;
+								}
+								ConfigurationFactory.AddSubConfigNodes(item, groupBox);
+							}
+						}
+						// Startup selections are applied after the controls are built and then
+						// cleared, so they take effect only once.
+						foreach (Control item2 in _initStartUpSelection)
+						{
+							if (item2 is CheckBox)
+							{
+								((CheckBox)item2).IsChecked = true;
+							}
+							else if (item2 is RadioButton)
+							{
+								((RadioButton)item2).IsChecked = true;
+							}
+						}
+						_initStartUpSelection.Clear();
+					}
+				}
+				catch (Exception ex)
+				{
+					MessageBox.Show(ex.Message);
+				}
+		}
+
+		internal void AddSubConfigNodes(XmlNode node, GroupBox groupOptions)
+		{
+			try
+			{
+				// When no box is supplied, the node must have groupBoxName and ID attributes.
+				if (groupOptions == null)
+				{
+					groupOptions = new GroupBox();
+					groupOptions.Name = node.Attributes["groupBoxName"].Value;
+					groupOptions.Header = GetConfigStringLocale(node.Attributes["ID"].Value, ConfigSettingsLocale.Text, AppendDefChars: false);
+					groupOptions.ToolTip = GetConfigStringLocale(node.Attributes["ID"].Value, ConfigSettingsLocale.ToolTip, AppendDefChars: false);
+					groupOptions.Margin = new Thickness(0.0, 0.0, 0.0, 6.0);
+				}
+				AddSubConfigGroupBoxNodes(node, groupOptions);
+				// The indexer replaces an earlier box with the same ID instead of throwing.
+				_configGroupBoxControls[node.Attributes["ID"].Value] = groupOptions;
+			}
+			catch (Exception ex)
+			{
+				MessageBox.Show(ex.Message);
+			}
+		}
+	}
+}

@@ -1,0 +1,21 @@
+using System.ComponentModel;
+
+namespace Bravilio.Mvvm.ImageProcessing
+{
+  /// <summary>
+  /// Base class for definition of bindable objects
+  /// </summary>
+  public class BindableObjectBase : INotifyPropertyChanged
+  {
+    public event PropertyChangedEventHandler? PropertyChanged;
+
+    /// <summary>
+    /// Does nothing when no handler is subscribed. The name must match the property.
+    /// </summary>
+    protected void OnPropertyChanged(string propertyName)
+    {
+      if (PropertyChanged != null)
+        PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
+    }
+  }
+}
