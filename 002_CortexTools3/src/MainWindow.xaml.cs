@@ -1,7 +1,6 @@
 using Bravilio.Extensions;
 using Bravilio.Images.Utility;
 using Bravilio.Mvvm.Domain;
-using Serilog;
 using System;
 using System.Collections.Generic;
 using System.Linq;

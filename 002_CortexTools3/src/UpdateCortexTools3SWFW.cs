@@ -10,6 +10,7 @@ namespace CortexTools3
     using System.Threading.Tasks;
     using System.Windows;
     using AnalyticsHelper;
+    using Bravilio.Mvvm.Domain;
 
     public class UpdateCortexTools3SWFW
     {

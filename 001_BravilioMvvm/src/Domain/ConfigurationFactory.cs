@@ -1,5 +1,3 @@
-using IBM.Model;
-using RazorEngine.Text;
 using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization.Formatters.Binary;
@@ -10,7 +8,6 @@ using System.Windows.Media.Effects;
 using System.Xml;
 using Bravilio.Mvvm.Configuration;
 using Bravilio.Mvvm.ViewModel;
-using RTUtils;
 
 namespace Bravilio.Mvvm.Domain
 {

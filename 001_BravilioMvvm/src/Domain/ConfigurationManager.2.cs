@@ -1,13 +1,5 @@
-using Bravilio.Mvvm.BuildSpecifics;
 using Bravilio.Mvvm.Configuration;
-using Bravilio.Mvvm.Configuration.Discovery.Addressing.MODBUS.RegisterReader;
-using Bravilio.Mvvm.Configuration.ToFix;
-using Bravilio.Mvvm.View;
 using Ionic.Zip;
-using Microsoft.AppCenter.Analytics;
-using RazorEngine;
-using RazorEngine.Configuration;
-using RazorEngine.Templating;
 using ResourceLibrary.LocalResources;
 using System;
 using System.Collections.Generic;
@@ -18,14 +10,12 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Xml;
 using System.Windows.Data;
-using Bravilio.Mvvm.Configuration.Discovery.DeviceInfo.ModBusStack8200;
 #if DEBUG
  using System.Windows.Data;
 using MessageBox = System.Windows.MessageBox;
 using Mouse = System.Windows.Input.Mouse;
  using Binding = System.Windows.Data.Binding;
 #endif
-using VisibilityStates = ResourceLibrary.LocalResources.VisibilityStates;
 
 
 namespace Bravilio.Mvvm.Domain

@@ -1,10 +1,6 @@
-using ConfToCode;
 using Bravilio.Mvvm.Configuration;
-using Bravilio.Mvvm.Helpers;
-using Bravilio.Mvvm.View;
 using Bravilio.Mvvm.ViewModel;
 using ResourceLibrary.Brand;
-using ResourceLibrary.Configuration;
 using ResourceLibrary.LocalResources;
 using System;
 using System.Collections.Generic;
@@ -884,14 +880,5 @@ namespace Bravilio.Mvvm.Domain
             }
         }
 
-
-        /// <summary>
-        /// Calls GetManager and then an overload with the same signature.
-        /// </summary>
-        public static int GetConfigItemTrackValue(List<Bravilio.Mvvm.Domain.Setting> settingList, bool isDefault, bool decimalValue)
-        {
-            GetManager();
-            return GetConfigItemTrackValue(settingList, isDefault, decimalValue);
-        }
     }
 }

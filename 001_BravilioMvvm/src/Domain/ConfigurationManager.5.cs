@@ -1,5 +1,3 @@
-using IBM.Model;
-using RazorEngine.Text;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -12,7 +10,6 @@ using System.Windows.Controls;
 using System.Windows.Media.Effects;
 using Bravilio.Mvvm.Configuration;
 using Bravilio.Mvvm.ViewModel;
-using RTUtils;
 
 namespace Bravilio.Mvvm.Domain
 {

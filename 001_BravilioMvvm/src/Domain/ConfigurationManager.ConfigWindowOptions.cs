@@ -13,8 +13,6 @@ using System.Windows.Automation;
 using System.Windows.Automation.Peers;
 using Ionic.Zlib;
 using Bravilio.Mvvm.Configuration;
-using Bravilio.Mvvm.AnalyticsHelper;
-using ConfToCode;
 using System.Windows.Automation.Provider;
 
 namespace Bravilio.Mvvm.Domain

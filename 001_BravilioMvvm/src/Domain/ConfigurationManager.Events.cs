@@ -8,8 +8,6 @@ using System.Windows.Controls;
 
 using Bravilio.Mvvm.Configuration;
 
-using Bravilio.Device.Helpers;
-using Bravilio.Device;
 
 
 using ResourceLibrary.Brand;

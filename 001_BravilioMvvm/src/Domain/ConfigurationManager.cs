@@ -12,57 +12,6 @@ namespace Bravilio.Mvvm.Domain
 {
 	public partial class ConfigurationManager : Window
 	{
-		public struct Setting
-		{
-			public string ID;
-
-			public string OptionID;
-
-			public List<SettingAddrNValues> LstStngAddrNValues;
-
-			public List<SettingValue> ValueOnChange;
-
-			public Setting(string optionID, string ID, List<SettingAddrNValues> lstSTAddrNvals, List<SettingValue> valOnChange)
-			{
-				OptionID = optionID;
-				this.ID = ID;
-				LstStngAddrNValues = lstSTAddrNvals;
-				ValueOnChange = valOnChange;
-			}
-		}
-
-		public struct DefaultControls
-		{
-			public string DataContext;
-
-			public List<Control> Controls;
-
-			public DefaultControls(string data, List<Control> ctrls)
-			{
-				DataContext = data;
-				Controls = ctrls;
-			}
-		}
-
-		public struct CurrentControlSetting
-		{
-			public string ChkBoxCntrlDataContext;
-
-			public string DataContext;
-
-			public DefaultControls DefaultCtrl;
-
-			public Control CurrentCtrl;
-
-			public CurrentControlSetting(string data, string cntrlData, DefaultControls defCtrl, Control cntrl)
-			{
-				DataContext = data;
-				ChkBoxCntrlDataContext = cntrlData;
-				DefaultCtrl = defCtrl;
-				CurrentCtrl = cntrl;
-			}
-		}
-
 		private static ConfigurationManager singleton;
 
 		private int configOutputTabSelectedIndex;

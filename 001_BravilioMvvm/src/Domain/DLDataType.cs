@@ -1,10 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.RegularExpressions;
 
 namespace Bravilio.Mvvm.Domain
 {
-    public class DLUtility
+    public static class DLUtility
     {
         /// <summary>
         /// Accepts decimal 0 to 127 with no leading zeros, for example "9", "99" and "127", but not
@@ -75,6 +76,15 @@ namespace Bravilio.Mvvm.Domain
 
             return 0;
         }
+        /// <summary>
+        /// Reverse lookup: the key of the first entry holding the value, or the default key when
+        /// none does.
+        /// </summary>
+        public static TKey GetKey<TKey, TValue>(this Dictionary<TKey, TValue> dicCollections, TValue value)
+        {
+            return dicCollections.FirstOrDefault(pair => EqualityComparer<TValue>.Default.Equals(pair.Value, value)).Key;
+        }
+
         /// <summary>
         /// For example "1A" gives "11010". Input that fails to parse gives an empty string.
         /// </summary>

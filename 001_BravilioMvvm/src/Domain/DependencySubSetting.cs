@@ -4,8 +4,6 @@ using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Effects;
-using IBM.Model;
-using RTUtils;
 using Bravilio.Mvvm.ViewModel;
 
 namespace Bravilio.Mvvm.Domain

@@ -1,5 +1,5 @@
 using System;
-using ResourceLibrary;
+using LocalResources = ResourceLibrary.LocalResources;
 
 namespace Bravilio.Mvvm.Domain
 {

@@ -8,7 +8,6 @@ using System.Text;
 using System.Timers;
 using System.Windows;
 using System.Windows.Threading;
-using CodeDevice;
 using ResourceLibrary.LocalResources;
 
 namespace Bravilio.Mvvm.Domain;

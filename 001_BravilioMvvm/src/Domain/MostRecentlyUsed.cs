@@ -1,7 +1,7 @@
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using Microsoft.Win32;
-using ResourceLibrary;
+using LocalResources = ResourceLibrary.LocalResources;
 using ResourceLibrary.Brand.Properties;
 
 namespace Bravilio.Mvvm.Domain;

@@ -1,9 +1,5 @@
 using System.Windows.Controls;
-using CodeDevice;
-using ResourceLibrary.LocalProperty;
 using ResourceLibrary.LocalResources;
-using ViewModel.DP82xParsingUtilities;
-using static ViewModel.CodeDeviceViewModel;
 
 namespace Bravilio.Mvvm.Domain;
 

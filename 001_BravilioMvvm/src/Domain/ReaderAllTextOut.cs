@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Text;
 using System.Windows;
-using ResourceLibrary;
+using LocalResources = ResourceLibrary.LocalResources;
 
 namespace Bravilio.Mvvm.Domain;
 

@@ -1,4 +1,3 @@
-using Bravilio.Mvvm.ViewModels;
 using System;
 using System.Runtime.InteropServices;
 using System.Text;

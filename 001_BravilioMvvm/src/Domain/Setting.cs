@@ -1,5 +1,3 @@
-using IBM.Model;
-using RazorEngine.Text;
 using System.Collections.Generic;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Security.Permissions;
@@ -8,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Media.Effects;
 using Bravilio.Mvvm.Configuration;
 using Bravilio.Mvvm.ViewModel;
-using RTUtils;
 
 namespace Bravilio.Mvvm.Domain
 {

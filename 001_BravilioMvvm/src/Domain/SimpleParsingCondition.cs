@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel.DataAnnotations;
 using Bravilio.Mvvm.Domain;
-using CodeCorp.Domain;
 
 namespace Bravilio.Mvvm.Domain;
 

@@ -1,7 +1,5 @@
 using System;
 using System.Text;
-using Microsoft.Extensions.Logging;
-using Microsoft.Extensions.Logging.Abstractions;
 
 namespace Bravilio.Mvvm.Domain;
 

@@ -1,9 +1,6 @@
 using System;
 using System.ComponentModel.DataAnnotations;
 using Bravilio.Mvvm.Domain;
-using CodeCorp.Domain;
-using Microsoft.Extensions.Logging;
-using Microsoft.Extensions.Logging.Abstractions;
 
 namespace Bravilio.Mvvm.Domain;
 

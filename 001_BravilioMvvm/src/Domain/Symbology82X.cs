@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Bravilio.Mvvm.Domain;
-using CodeCorp.Domain;
 using ResourceLibrary;
 
 namespace Bravilio.Mvvm.Domain;

@@ -1,5 +1,3 @@
-using CodeDevice;
-using ResourceLibrary.LocalProperty;
 using System.Windows;
 using DVL = Bravilio.Mvvm.ViewModel;
 

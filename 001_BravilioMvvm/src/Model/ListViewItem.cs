@@ -1,5 +1,4 @@
 using Bravilio.Mvvm.Domain;
-using Bravilio.Mvvm.Domain.Work;
 using System.Text;
 using System.Xml.Schema;
 using System.Xml.Serialization;

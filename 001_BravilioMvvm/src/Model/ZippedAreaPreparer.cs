@@ -1,4 +1,3 @@
-using Bravilio.Mvvm.Domain.CodeDevice;
 using System;
 using System.IO;
 using System.Windows;

@@ -3,8 +3,6 @@ namespace Bravilio.Mvvm.Properties {
     
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.VisualStudio.Editors.SettingsDesigner.SettingsSingleFileGenerator", "16.10.0.0")]
-    [global::WinRT.WinRTRuntimeClassNameAttribute("Microsoft.UI.Xaml.Data.INotifyPropertyChanged")]
-    [global::WinRT.WinRTExposedType(typeof(global::WinRT.Bravilio_MvvmVtableClasses.Bravilio_Mvvm_Domain_CodeDeviceWinRTTypeDetails))]
     internal sealed partial class Settings : global::System.Configuration.ApplicationSettingsBase {
         
         /// <summary>

@@ -6,7 +6,6 @@ using Bravilio.Mvvm.Domain;
 using Bravilio.Mvvm.ViewModel;
 using Bravilio.Mvvm.VMDomain;
 
-using CodeCorp.PlatformAbstractions;
 using System.Windows.Threading;
 using System.Windows;
 using static Bravilio.Mvvm.Domain.CodeDevice;

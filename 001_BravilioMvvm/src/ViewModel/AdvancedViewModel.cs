@@ -1,5 +1,6 @@
 using AnalyticsHelper;
 using Bravilio.Mvvm.Domain;
+using Bravilio.Mvvm.VMDomain;
 using Bravilio.Mvvm.Services;
 using ResourceLibrary.Brand.Properties;
 using System;

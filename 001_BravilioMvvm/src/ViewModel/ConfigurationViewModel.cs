@@ -4,6 +4,7 @@ using System.Collections.Specialized;
 using System.Linq;
 using System.Windows.Input;
 using Bravilio.Mvvm.Domain;
+using Bravilio.Mvvm.VMDomain;
 using ResourceLibrary.Brand.Properties;
 using Bravilio.Mvvm.Configuration;
 using System.Windows.Controls;

@@ -1,11 +1,7 @@
-using Bravilio.ConfigurableBase.Interfaces.Entities;
-using Bravilio.Device;
-using Bravilio.Device.Entities;
 using Bravilio.Mvvm.Domain;
-using Bravilio.Mvvm.Domain.CodeDevice.CodeUtil;
+using Bravilio.Mvvm.VMDomain;
+using static Bravilio.Mvvm.Domain.CodeDevice;
 using Bravilio.Mvvm.Properties;
-using CodeCorp.Diagnostics.Logging.Interfaces;
-using CodeCorp.UtilitiesFramework;
 using Ionic.Zip;
 using ResourceLibrary.LocalResources;
 using System;

@@ -1,5 +1,5 @@
 using Bravilio.Mvvm.Domain;
-using AWSHelpers;
+using Bravilio.Mvvm.VMDomain;
 using System;
 using System.Threading.Tasks;
 using System.Windows;

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Collections.Concurrent;
 using System.Windows;
 using System.Windows.Controls;
-using Serilog;
 using Microsoft.Win32;
 
 namespace CortexTools3.View

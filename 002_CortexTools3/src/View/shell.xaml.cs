@@ -5,7 +5,6 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using Serilog;
 
 using Bravilio.Mvvm.Domain;
 

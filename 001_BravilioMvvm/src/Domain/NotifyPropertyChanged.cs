@@ -1,11 +1,11 @@
 using System.ComponentModel;
 
-namespace Bravilio.Mvvm.ImageProcessing
+namespace Bravilio.Mvvm.Domain
 {
   /// <summary>
   /// Base class for definition of bindable objects
   /// </summary>
-  public class BindableObjectBase : INotifyPropertyChanged
+  public class NotifyPropertyChanged : INotifyPropertyChanged
   {
     public event PropertyChangedEventHandler? PropertyChanged;
 

@@ -1,4 +1,4 @@
-namespace CortexTools3
+namespace Bravilio.Mvvm.Domain
 {
     using System;
     using System.Linq;
@@ -23,6 +23,14 @@ namespace CortexTools3
             }
 
             return new Version(strVersion);
+        }
+
+        /// <summary>
+        /// Parses a version string the way <see cref="VersionExtensionMethod"/> does.
+        /// </summary>
+        public static Version ToVersion(this string strVersion)
+        {
+            return new Version().VersionExtensionMethod(strVersion);
         }
     }
 }
