@@ -8,6 +8,7 @@ using System.Text;
 using System.Timers;
 using System.Windows;
 using System.Windows.Threading;
+using static Bravilio.Mvvm.Domain.CodeDevice;
 using ResourceLibrary.LocalResources;
 
 namespace Bravilio.Mvvm.Domain;

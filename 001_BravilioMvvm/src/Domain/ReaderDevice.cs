@@ -147,9 +147,9 @@ public class ReaderDevice : IDevice
 	public bool IsCR806x => _deviceType == DeviceType.CR806x | ModelName.StartsWith("CR806");
 	public bool IsCR807x => _deviceType == DeviceType.CR807x | ModelName.StartsWith("CR807");
 	public bool IsReader => _deviceType == DeviceType.Reader;
-	public bool IsOpen => open;
+	public bool IsOpen { get => open; set => open = value; }
 
-	public bool IsAccessible => accessible;
+	public bool IsAccessible { get => accessible; protected set => accessible = value; }
 
 	public DeviceStatusOptions DeviceStatus
 	{
@@ -176,7 +176,7 @@ public class ReaderDevice : IDevice
 	public string ModelName
 	{
 		get => modelName;
-		protected set => modelName = value;
+		set => modelName = value;
 	}
 
 	public byte[] BufferedContent { get; internal set; }
@@ -184,22 +184,22 @@ public class ReaderDevice : IDevice
 	public Version DecoderVersion { get; protected set; }
 
 	public string DeviceSecurity { get; set; }
-	protected string ApplicationFirmwareVersion { get; set; }
-	protected string BootFirmwareVersion { get; set; }
-	protected string HasDisplay { get; set; }
+	public string ApplicationFirmwareVersion { get; set; }
+	public string BootFirmwareVersion { get; set; }
+	public string HasDisplay { get; set; }
 	protected string Hardware { get; set; }
-	protected string RunningApp { get; set; }
-	protected string HardwareVersion { get; set; }
+	public string RunningApp { get; set; }
+	public string HardwareVersion { get; set; }
 	protected string MaintenanceVersion { get; set; }
-	protected string RadioAddress { get; set; }
-	protected string RadioSoftDeviceVersion { get; set; }
-	protected string RadioName { get; set; }
+	public string RadioAddress { get; set; }
+	public string RadioSoftDeviceVersion { get; set; }
+	public string RadioName { get; set; }
 	protected string CNumber { get; set; }
-	protected string OemID { get; set; }
-	protected string FlashVersion { get; set; }
-	protected string RootFileSystem { get; set; }
-	protected string OemDecode { get; set; }
-	protected string RawDeviceName { get; set; }
+	public string OemID { get; set; }
+	public string FlashVersion { get; set; }
+	public string RootFileSystem { get; set; }
+	public string OemDecode { get; set; }
+	public string RawDeviceName { get; set; }
 	#endregion
 
 	/// <summary>

@@ -8,10 +8,10 @@ namespace Bravilio.Mvvm.Domain
     public class ReaderMethods
     {
         /// <summary>
-        /// The private constructor stops instances from being created; all members are static or
-        /// nested.
+        /// The constructor stops instances from being created; all members are static or nested.
+        /// CodeDevice.CodeUtil derives from this class, the name its callers use.
         /// </summary>
-        private ReaderMethods()
+        protected ReaderMethods()
         {
 
         }
@@ -65,11 +65,11 @@ namespace Bravilio.Mvvm.Domain
         [DllImport("CodeUtil2.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi)]
         public static extern int Code_SwitchHidKeyboardToHidVendor(IntPtr devHandle);
         /// <summary>
-        /// The settings char array is marshalled as an ANSI string, and length gives its size to
+        /// The settings char array is marshalled as an array of ANSI characters, and length gives its size to
         /// the driver.
         /// </summary>
         [DllImport("CodeUtil2.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi)]
-        public static extern int Code_SetCommSettings(IntPtr handle, [MarshalAs(UnmanagedType.LPStr)] char[] settings, UInt32 length);
+        public static extern int Code_SetCommSettings(IntPtr handle, [MarshalAs(UnmanagedType.LPArray)] char[] settings, UInt32 length);
         [DllImport("CodeUtil2.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi)]
         public static extern int Code_GetCommSettings(IntPtr devHandle, StringBuilder xmlString, int xmlStringLength);
 
@@ -98,6 +98,11 @@ namespace Bravilio.Mvvm.Domain
             /// Counts the members above and is not a packet type itself.
             /// </summary>
             Num_CodeDataTypes = 5,
+            /// <summary>
+            /// Data that the client parses itself; numbered after the count, as the library's
+            /// headers are not at hand.
+            /// </summary>
+            CodeData_ClientParse = 6,
         }
 
         public enum Code_DeviceStatus
@@ -140,6 +145,8 @@ namespace Bravilio.Mvvm.Domain
             CodeDevice_UsbCdc = 5,
             /** No Code device */
             CodeDevice_None = 6,
+            /** Code device behind a USB base station */
+            CodeDevice_UsbBaseStationDevice = 7,
         }
 
         public enum Code_FileType
@@ -178,6 +185,42 @@ namespace Bravilio.Mvvm.Domain
             Code_DeviceConnected = 4,
             Code_FileComplete = 5,
             Code_FileUploading = 6,
+            /// <summary>
+            /// Recovery (DFU) statuses. Their numbers follow the others, as the library's headers
+            /// are not at hand; the stand-in in stubs/CodeUtil2 uses the same ones.
+            /// </summary>
+            NONE = 7,
+            FLASH_INITIALIZED = 8,
+            FLASH_IN_PROGRESS = 9,
+            FLASH_SUCCESS = 10,
+            FLASH_FAILURE = 11,
+            FLASH_VERIFY_FAILURE = 12,
+            NEED_NMIBSR = 13,
+        }
+
+        /// <summary>
+        /// Calls that callers reach as CodeUtil.NativeMethods: sending a command, and the recovery
+        /// (DFU) of a reader whose firmware is broken.
+        /// </summary>
+        public static class NativeMethods
+        {
+            public static int Code_SendCommand(IntPtr handle, string cmd, UInt32 cmdsize)
+            {
+                return ReaderMethods.Code_SendCommand(handle, cmd, cmdsize);
+            }
+
+            /// <summary>
+            /// Writes the ports of the readers waiting in recovery mode, one "COMn" after the other.
+            /// </summary>
+            [DllImport("CodeUtil2.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi)]
+            public static extern int Code_GetDFUDevices(StringBuilder portNames, UInt32 length);
+
+            /// <summary>
+            /// Flashes the firmware files found in the folder into the reader on the port, reporting
+            /// progress through the callback; blocks until it ends.
+            /// </summary>
+            [DllImport("CodeUtil2.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi)]
+            public static extern int Code_PerformDFURecovery(StringBuilder comPort, StringBuilder fileDir, downloadProgressNotification progressCallback);
         }
 
         public class CodeDevice : IComparable<CodeDevice>

@@ -5,7 +5,7 @@ using System.Text;
 using System.Threading;
 using System.Xml;
 using System.Xml.Linq;
-using static ReaderMethods;
+using static Bravilio.Mvvm.Domain.ReaderMethods;
 
 namespace Bravilio.Mvvm.Domain;
 

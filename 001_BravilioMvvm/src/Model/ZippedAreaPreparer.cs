@@ -1,3 +1,4 @@
+using static Bravilio.Mvvm.Domain.CodeDevice;
 using System;
 using System.IO;
 using System.Windows;

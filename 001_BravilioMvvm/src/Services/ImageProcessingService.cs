@@ -23,15 +23,6 @@ namespace Bravilio.Mvvm.Services
         public static string pathFolderApplicationData = System.IO.Path.GetDirectoryName(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData)) + "\\Local\\CortexTools3\\";
 
         /// <summary>
-        /// The trigger image upload image data callback.
-        /// </summary>
-        /// <param name="imageData">The image data.</param>
-        /// <param name="imageDataLength">The image data length.</param>
-        /// <param name="imageType">The image type.</param>
-        /// <param name="triggerImageDownload">The trigger image download.</param>
-        public delegate void ImageCompletedDelegate(nint imageData, uint imageDataLength, string imageType, bool triggerImageDownload);
-
-        /// <summary>
         /// The CompleteImageUploadPerformed.
         /// </summary>
         /// <param name="imagedata">The imagedata<see cref="nint"/>.</param>
@@ -53,11 +44,6 @@ namespace Bravilio.Mvvm.Services
         /// Defines the <see cref="GeneralProgressBarValue" />.
         /// </summary>
         private int GeneralProgressBarValue = 0;
-
-        /// <summary>
-        /// The TriggerUploadImageDelegate.
-        /// </summary>
-        public delegate void TriggerUploadImageDelegate();
 
         /// <summary>
         /// Defines the <see cref="_initalizeSetupForTriggerUploadImage" />.
@@ -99,7 +85,7 @@ namespace Bravilio.Mvvm.Services
         /// <summary>
         /// The completedUpload.
         /// </summary>
-        internal ImageCompletedDelegate? completedUpload = CompleteImageUploadPerformed;
+        internal ImageCompleted8200Delegate? completedUpload = CompleteImageUploadPerformed;
 
         /// <summary>
         /// Defines the _initialArgs.

@@ -137,7 +137,7 @@ namespace Bravilio.Mvvm.ViewModel
 
         public event CodeDevice.UploadImgProgress OnUploadImgProgress;
 
-        public TerminalOnProgress OnUploadImageProgress;
+        public CodeDevice.TerminalOnProgress OnUploadImageProgress;
 
         public IDLGService DLGService;
 
@@ -3825,18 +3825,5 @@ namespace Bravilio.Mvvm.ViewModel
         /// <param name="sender">The sender.</param>
         /// <param name="FirmwareChange">Whether the change comes from a firmware change.</param>
         public delegate Task DeviceNameChange(object sender, bool FirmwareChange);
-
-        /// <summary>
-        /// Callback delegate for a device data received.
-        /// </summary>
-        /// <param name="sender">The sender.</param>
-        /// <param name="e">The event arguments.</param>
-        public delegate void DeviceDataEventHandler(object sender, CodeDevice.DeviceDataArgs e);
-
-        /// <summary>
-        /// Callback delegate for progress notifications.
-        /// </summary>
-        /// <param name="progress">The progress.</param>
-        public delegate void TerminalOnProgress(int progress);
     }
 }

@@ -1,7 +1,7 @@
 using Bravilio.Mvvm.Domain;
 using Bravilio.Mvvm.VMDomain;
 using static Bravilio.Mvvm.Domain.CodeDevice;
-using static Bravilio.Mvvm.Domain.CodeDevice.CodeUtil;
+using static Bravilio.Mvvm.Domain.ReaderMethods;
 using Bravilio.Mvvm.ViewModel;
 using Ionic.Zip;
 using System;

@@ -1,0 +1,317 @@
+/*
+ * Stand-in for CodeUtil2.dll, the barcode reader vendor's library, and for the readers behind it.
+ * Neither can be had here. It exports only the Code_* functions the program calls, with the
+ * signatures of its DllImport lines, and simulates plainly:
+ *   - two readers: an HID reader (handle 1A01) and a reader in keyboard mode (handle 1A02);
+ *   - the device list as <CodeDevices><device><type/><path/><devHandle/></device>...</CodeDevices>;
+ *   - reader information as <RD><RR SN= MD= HR= DV=/><FW VS= running=/></RD>;
+ *   - a reply to each command through the receive-data callback: <Response Val="0" Description="none" />,
+ *     with Description="INVAL" for an empty command; the lock commands (CFLKXLK/CFLKXUK with a
+ *     PIN part) lock and unlock, and the bare CFLKXLK query answers Val="0" when locked, Val="1" not;
+ *   - file downloads that read the file and report progress up to 100;
+ *   - a keyboard-mode reader switching to HID, announced through the hardware-change callback;
+ *   - one reader waiting in recovery mode (COM9) and a recovery that reports its progress.
+ * Callbacks run on the caller's thread, before the call returns.
+ */
+#include <dirent.h>
+#include <stdint.h>
+#include <stdio.h>
+#include <string.h>
+
+typedef void (*HWChange)(int status, char *deviceList, unsigned int deviceListLength);
+typedef int (*ReceiveDataNotification)(intptr_t devHandle, int type, const char *buffer, unsigned int bufSize);
+typedef int (*ImageUploadProgessNotification)(intptr_t devHandle, intptr_t xmlHeader, uint16_t xmlHeaderLength,
+                                              intptr_t imageData, int imageDataLength, int progress);
+typedef int (*DownloadProgressNotification)(intptr_t devHandle, int status, int progress);
+
+/* Code_Errors */
+enum { ERR_NOERR = 0, ERR_INVALID = 1, ERR_NODEV = 2, ERR_NOMEM = 3, ERR_NOTCONNECTED = 7, ERR_NOSUPP = 8 };
+/* CodeFileDownloadStatus */
+enum { FileDownloadError = -1, FileDownloading = 0, FileInstalling = 1, DeviceRebooting = 2, FileComplete = 5,
+       FLASH_INITIALIZED = 8, FLASH_IN_PROGRESS = 9, FLASH_SUCCESS = 10, FLASH_FAILURE = 11 };
+/* retCode */
+enum { CODE_FAILURE = 0, CODE_SUCCESS = 1 };
+/* Code_DataType */
+enum { CodeData_Packet = 2 };
+
+typedef struct {
+    intptr_t handle;
+    char type[32];
+    const char *path;
+    const char *model;
+    const char *serial;
+    const char *firmware;
+    int present;
+    int open;
+    int locked;
+    char settings[64];
+    ReceiveDataNotification receive;
+    ImageUploadProgessNotification image;
+} Reader;
+
+static Reader readers[] = {
+    {0x1A01, "Hid_Vendor", "HID#1A01", "CR1500", "1500000123", "2.4.0", 1, 0, 0, "115200,8,N,1", 0, 0},
+    {0x1A02, "Hid_Keyboard", "HID#1A02", "CR2700", "2700000456", "3.1.2", 1, 0, 0, "115200,8,N,1", 0, 0},
+};
+#define READER_COUNT ((int)(sizeof(readers) / sizeof(readers[0])))
+
+static HWChange hardwareChanged;
+
+static Reader *find(intptr_t handle)
+{
+    for (int i = 0; i < READER_COUNT; i++)
+        if (readers[i].present && readers[i].handle == handle)
+            return &readers[i];
+    return 0;
+}
+
+static int copy_out(char *buffer, unsigned int size, const char *text)
+{
+    if (!buffer || strlen(text) + 1 > size)
+        return ERR_NOMEM;
+    strcpy(buffer, text);
+    return ERR_NOERR;
+}
+
+static int device_list(char *out, size_t size)
+{
+    int count = 0;
+    size_t used = (size_t)snprintf(out, size, "<CodeDevices>");
+    for (int i = 0; i < READER_COUNT; i++) {
+        if (!readers[i].present)
+            continue;
+        used += (size_t)snprintf(out + used, used < size ? size - used : 0,
+                                 "<device><type>%s</type><path>%s</path><devHandle>%lX</devHandle></device>",
+                                 readers[i].type, readers[i].path, (long)readers[i].handle);
+        count++;
+    }
+    snprintf(out + used, used < size ? size - used : 0, "</CodeDevices>");
+    return count;
+}
+
+int Code_Init2(HWChange handler)
+{
+    hardwareChanged = handler;
+    return ERR_NOERR;
+}
+
+int Code_UnInit(void)
+{
+    hardwareChanged = 0;
+    return ERR_NOERR;
+}
+
+int Code_GetDeviceList(char *buffer, unsigned int bufferSize)
+{
+    char list[4096];
+    device_list(list, sizeof list);
+    return copy_out(buffer, bufferSize, list);
+}
+
+/* Returns the number of readers found, and hands the list to the callback. */
+int Code_DetectDevices(char *xmlString, unsigned int xmlStringLength, HWChange deviceNotificationCallback)
+{
+    char list[4096];
+    int count = device_list(list, sizeof list);
+    if (xmlStringLength > 0)
+        copy_out(xmlString, xmlStringLength, list);
+    if (deviceNotificationCallback)
+        deviceNotificationCallback(0, list, (unsigned int)strlen(list));
+    return count;
+}
+
+int Code_OpenDevice(intptr_t handle, ReceiveDataNotification receiveDataCallback,
+                    ImageUploadProgessNotification imageProgressCallback)
+{
+    Reader *reader = find(handle);
+    if (!reader)
+        return ERR_NODEV;
+    if (strcmp(reader->type, "Hid_Keyboard") == 0)
+        return ERR_NOSUPP;
+    reader->receive = receiveDataCallback;
+    reader->image = imageProgressCallback;
+    reader->open = 1;
+    return ERR_NOERR;
+}
+
+int Code_CloseDevice(intptr_t handle)
+{
+    Reader *reader = find(handle);
+    if (!reader)
+        return ERR_NODEV;
+    reader->open = 0;
+    reader->receive = 0;
+    reader->image = 0;
+    return ERR_NOERR;
+}
+
+/* The readers are the stand-in's own, so destroying one only closes it. */
+int Code_DestroyDevice(intptr_t handle)
+{
+    return Code_CloseDevice(handle);
+}
+
+static void reply(Reader *reader, const char *text)
+{
+    if (reader->receive)
+        reader->receive(reader->handle, CodeData_Packet, text, (unsigned int)strlen(text));
+}
+
+int Code_SendCommand(intptr_t handle, const char *cmd, uint32_t cmdsize)
+{
+    Reader *reader = find(handle);
+    if (!reader)
+        return ERR_NODEV;
+    if (!reader->open)
+        return ERR_NOTCONNECTED;
+
+    size_t length = cmd ? strnlen(cmd, cmdsize) : 0;
+    if (length == 0) {
+        reply(reader, "<Response Val=\"1\" Description=\"INVAL\" />");
+        return ERR_NOERR;
+    }
+    if (length == 7 && strncmp(cmd, "CFLKXLK", 7) == 0) {
+        reply(reader, reader->locked ? "<Response Val=\"0\" Description=\"none\" />"
+                                     : "<Response Val=\"1\" Description=\"unlocked\" />");
+        return ERR_NOERR;
+    }
+    if (length > 7 && strncmp(cmd, "CFLKXLK", 7) == 0)
+        reader->locked = 1;
+    else if (length > 7 && strncmp(cmd, "CFLKXUK", 7) == 0)
+        reader->locked = 0;
+    reply(reader, "<Response Val=\"0\" Description=\"none\" />");
+    return ERR_NOERR;
+}
+
+int Code_GetReaderInfo(intptr_t handle, char *xmlString, uint32_t xmlStringLength)
+{
+    Reader *reader = find(handle);
+    char info[512];
+    if (!reader)
+        return ERR_NODEV;
+    if (!reader->open)
+        return ERR_NOTCONNECTED;
+    snprintf(info, sizeof info,
+             "<RD><RR SN=\"%s\" MD=\"%s\" HR=\"5\" DV=\"CD(6.1.2-7)\"/><FW VS=\"%s\" running=\"app\"/></RD>",
+             reader->serial, reader->model, reader->firmware);
+    return copy_out(xmlString, xmlStringLength, info);
+}
+
+/* The reader comes back as an HID reader; the hardware-change callback gets the new list. */
+int Code_SwitchHidKeyboardToHidVendor(intptr_t devHandle)
+{
+    Reader *reader = find(devHandle);
+    char list[4096];
+    if (!reader)
+        return ERR_NODEV;
+    if (strcmp(reader->type, "Hid_Keyboard") != 0)
+        return ERR_INVALID;
+    strcpy(reader->type, "Hid_Vendor");
+    device_list(list, sizeof list);
+    if (hardwareChanged)
+        hardwareChanged(0, list, (unsigned int)strlen(list));
+    return ERR_NOERR;
+}
+
+/* Reads the file in four parts, reporting each, then installs and reboots. */
+int Code_DownloadFile(intptr_t devHandle, const char *fileName, uint32_t fileNameLength, int fileType,
+                      DownloadProgressNotification progressCallback)
+{
+    Reader *reader = find(devHandle);
+    char name[1024];
+    char chunk[4096];
+    (void)fileType;
+    if (!reader || !fileName || fileNameLength >= sizeof name) {
+        if (progressCallback)
+            progressCallback(devHandle, FileDownloadError, 0);
+        return CODE_FAILURE;
+    }
+    memcpy(name, fileName, fileNameLength);
+    name[fileNameLength] = 0;
+
+    FILE *file = fopen(name, "rb");
+    if (!file) {
+        if (progressCallback)
+            progressCallback(devHandle, FileDownloadError, 0);
+        return CODE_FAILURE;
+    }
+    fseek(file, 0, SEEK_END);
+    long size = ftell(file);
+    fseek(file, 0, SEEK_SET);
+    long done = 0;
+    size_t read;
+    if (progressCallback)
+        progressCallback(devHandle, FileDownloading, 0);
+    while ((read = fread(chunk, 1, sizeof chunk, file)) > 0) {
+        done += (long)read;
+        if (progressCallback)
+            progressCallback(devHandle, FileDownloading, size > 0 ? (int)(done * 100 / size) : 100);
+    }
+    fclose(file);
+    if (progressCallback) {
+        progressCallback(devHandle, FileInstalling, 100);
+        progressCallback(devHandle, DeviceRebooting, 100);
+        progressCallback(devHandle, FileComplete, 100);
+    }
+    return CODE_SUCCESS;
+}
+
+int Code_GetVersionString(char *version, uint32_t length)
+{
+    return copy_out(version, length, "CodeUtil2 stand-in 1.0");
+}
+
+int Code_SetCommSettings(intptr_t handle, const char *settings, uint32_t length)
+{
+    Reader *reader = find(handle);
+    if (!reader)
+        return ERR_NODEV;
+    if (!settings || length >= sizeof reader->settings)
+        return ERR_INVALID;
+    memcpy(reader->settings, settings, length);
+    reader->settings[length] = 0;
+    return ERR_NOERR;
+}
+
+int Code_GetCommSettings(intptr_t devHandle, char *xmlString, int xmlStringLength)
+{
+    Reader *reader = find(devHandle);
+    if (!reader)
+        return ERR_NODEV;
+    return copy_out(xmlString, (unsigned int)xmlStringLength, reader->settings);
+}
+
+int Code_GetDFUDevices(char *portNames, uint32_t length)
+{
+    return copy_out(portNames, length, "COM9");
+}
+
+/* Flashes every file of the folder into the reader waiting on the port. */
+int Code_PerformDFURecovery(char *comPort, char *fileDir, DownloadProgressNotification progressCallback)
+{
+    int files = 0, flashed = 0;
+    DIR *folder;
+    struct dirent *entry;
+    if (!comPort || strcmp(comPort, "COM9") != 0 || !fileDir || !(folder = opendir(fileDir))) {
+        if (progressCallback)
+            progressCallback(0, FLASH_FAILURE, 0);
+        return ERR_NODEV;
+    }
+    while ((entry = readdir(folder)) != 0)
+        if (entry->d_name[0] != '.')
+            files++;
+    rewinddir(folder);
+    if (progressCallback)
+        progressCallback(0, FLASH_INITIALIZED, 0);
+    while ((entry = readdir(folder)) != 0) {
+        if (entry->d_name[0] == '.')
+            continue;
+        flashed++;
+        if (progressCallback)
+            progressCallback(0, FLASH_IN_PROGRESS, flashed * 100 / files);
+    }
+    closedir(folder);
+    if (progressCallback)
+        progressCallback(0, files > 0 ? FLASH_SUCCESS : FLASH_FAILURE, 100);
+    return files > 0 ? ERR_NOERR : ERR_INVALID;
+}
