@@ -134,8 +134,6 @@ namespace Bravilio.Mvvm.Domain
         /// </summary>
         private const string LockStatusCheckCmd = "CFLKXLK";
 
-        private readonly IDLGService dlgService;
-
         // The library keeps these pointers while the reader is open, so the delegates live in
         // fields for as long as this object does.
         private readonly CodeUtil.ReceiveDataNotification receiveDataCallback;
@@ -173,7 +171,6 @@ namespace Bravilio.Mvvm.Domain
             : base(Domain.DeviceType.Reader, ReadDeviceNode(deviceInfoXml, "path"))
         {
             DeviceInfo = deviceInfoXml;
-            this.dlgService = dlgService;
             receiveDataCallback = OnReceiveData;
             imageProgressCallback = OnImageProgress;
             downloadProgressCallback = OnDownloadProgress;
