@@ -13,7 +13,6 @@ namespace CortexTools3
     using System.Threading.Tasks;
     using System.Windows;
     using System.Windows.Threading;
-    using AnalyticsHelper;
     using Bravilio.Mvvm.Services;
     using ResourceLibrary;
     using SingleInstanceCore;
@@ -244,8 +243,8 @@ namespace CortexTools3
             }
 
             Exception exception = e.Exception;
-            // Appends to the crash log. StreamWriter does not create directories, so the
-            // CortexTools3 folder under LocalApplicationData must already exist.
+            // Appends to the crash log, in the CortexTools3 folder under LocalApplicationData.
+            Directory.CreateDirectory(Path.GetDirectoryName(CrashLogFile));
             using (TextWriter writer = new StreamWriter(CrashLogFile, true))
             {
                 var LogTime = DateTime.Now;
@@ -371,7 +370,7 @@ namespace CortexTools3
             // The conflict prompts appear before the splash is shown, so they are not hidden
             // behind it.
             CheckForConflictApplications();
-            SplashScreen splash = new SplashScreen(assem, "/Brand/Images/Splash Screen.png");
+            System.Windows.SplashScreen splash = new System.Windows.SplashScreen(assem, "/Brand/Images/Splash Screen.png");
 
             // Passing false disables auto-close. The splash stays up until the explicit Close
             // below, after SPLASH_TIME milliseconds (1750).

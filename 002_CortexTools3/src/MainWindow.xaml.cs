@@ -1,5 +1,4 @@
 using Bravilio.Extensions;
-using Bravilio.Images.Utility;
 using Bravilio.Mvvm.Domain;
 using System;
 using System.Collections.Generic;
@@ -15,11 +14,8 @@ using System.Windows.Interop;
 using Bravilio.Mvvm.VMDomain;
 using Bravilio.Mvvm.ViewModel;
 using System.Reflection;
-using CortexTools3.View.Devices;
-using Bravilio.Mvvm.Services;
 using System.Windows.Controls;
 using System.IO;
-using CortexTools3.Services;
 using System.Windows.Media.Animation;
 using System.Threading;
 using System.Globalization;
@@ -525,6 +521,8 @@ namespace CortexTools3
         private void MainWindow_SourceInitialized(object? sender, EventArgs e)
         {
             _windowHandle = new WindowInteropHelper(this).Handle;
+            src = HwndSource.FromHwnd(_windowHandle);
+            src.AddHook(new HwndSourceHook(this.WndProc));
             ClosedByXButtonOrAltF4 = false;
         }
 
@@ -747,8 +745,8 @@ namespace CortexTools3
         }
         
         /// <summary>
-        /// Window_Closing runs first with null args. It usually exits the process itself, so
-        /// CloseWindow below is reached only when a restart is wanted.
+        /// Window_Closing runs first with null args, then CloseWindow closes the window, which runs
+        /// it again from the Closing event.
         /// </summary>
         private void CommandBinding_Executed_Close(object sender, ExecutedRoutedEventArgs e)
         {
@@ -972,8 +970,8 @@ namespace CortexTools3
         /// <summary>
         /// A non-null e comes from the Closing event: while WaitForExistingFWU is true the close is
         /// cancelled and nothing else runs. Callers inside this class pass null, which skips that
-        /// check. Unless RestartManager.WantsRestart is set, the method ends the process with
-        /// Environment.Exit(0), so code after a call to it does not run.
+        /// check. The application then shuts down when the window has closed (OnClosed), and its
+        /// Exit handler writes the log and restarts it when RestartManager.WantsRestart is set.
         /// </summary>
         private void Window_Closing(object sender, CancelEventArgs e)
         {
@@ -996,11 +994,6 @@ namespace CortexTools3
             if (Application.Current.ShutdownMode == ShutdownMode.OnExplicitShutdown)
             {
                 DeleteAppFolderContents();
-            }
-
-            if (!RestartManager.WantsRestart)
-            {
-                Environment.Exit(0);
             }
         }
 

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
+using System.IO;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
@@ -7,6 +9,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
 using System.Xml;
+using Bravilio.Mvvm.Model;
 
 namespace Bravilio.Mvvm.Domain
 {
@@ -134,11 +137,23 @@ namespace Bravilio.Mvvm.Domain
         /// </summary>
         private const string LockStatusCheckCmd = "CFLKXLK";
 
+        /// <summary>
+        /// The request for an image, followed by mode, compression level and format:
+        /// "RDIMXUP0,50,JPG". No file gives this command; the reader stand-in answers the same one.
+        /// </summary>
+        private const string ImageUploadCmd = "RDIMXUP";
+
+        /// <summary>
+        /// The file list option that lists the reader's system files too.
+        /// </summary>
+        private const string FileListAllOption = "all";
+
         // The library keeps these pointers while the reader is open, so the delegates live in
         // fields for as long as this object does.
         private readonly CodeUtil.ReceiveDataNotification receiveDataCallback;
         private readonly CodeUtil.ImageUploadProgessNotification imageProgressCallback;
         private readonly CodeUtil.downloadProgressNotification downloadProgressCallback;
+        private readonly CodeUtil.downloadProgressNotification uploadProgressCallback;
 
         private readonly AutoResetEvent lockStatusReply = new AutoResetEvent(false);
         private bool lockStatusPending;
@@ -174,6 +189,11 @@ namespace Bravilio.Mvvm.Domain
             receiveDataCallback = OnReceiveData;
             imageProgressCallback = OnImageProgress;
             downloadProgressCallback = OnDownloadProgress;
+            uploadProgressCallback = (devHandle, status, uploadProgress) =>
+            {
+                Progress = uploadProgress;
+                return 0;
+            };
 
             string handle = ReadDeviceNode(deviceInfoXml, "devHandle");
             _deviceHandle = string.IsNullOrEmpty(handle) ? IntPtr.Zero : new IntPtr(Convert.ToInt64(handle, 16));
@@ -428,6 +448,11 @@ namespace Bravilio.Mvvm.Domain
 
         public ICommand FirmwareUpgradeCommand { get; set; }
 
+        /// <summary>
+        /// The last image uploaded from the reader, with its format, properties and progress.
+        /// </summary>
+        public UploadImageProperties UploadImgProperties { get; } = new UploadImageProperties();
+
         #endregion
 
         #region reader operations
@@ -632,6 +657,106 @@ namespace Bravilio.Mvvm.Domain
 
             InUse = false;
             OnDownloadStatusHandler?.Invoke(this, succeeded);
+        }
+
+        /// <summary>
+        /// Asks the reader for an image (see ImageUploadCmd); it comes through the image callback,
+        /// raised as OnUploadImgProgress and OnUploadImageCompleted.
+        /// </summary>
+        /// <param name="compressionLevel">The JPEG quality, 0 for the other formats.</param>
+        /// <param name="mode">0 the entire image, 1 high density, 2 wide.</param>
+        /// <param name="format">Jpg, Bmp or Pgm.</param>
+        public async Task UploadImage(int compressionLevel, int mode, ImageFormat format)
+        {
+            ImageUploadTriggeredByButtonOrAdvCmds = true;
+            string command = $"{ImageUploadCmd}{mode},{compressionLevel},{format.ToString().ToUpperInvariant()}";
+            int result = await Task.Run(() => TerminalSendData(command));
+            if (result != 0)
+            {
+                ImageUploadTriggeredByButtonOrAdvCmds = false;
+                throw new CodeDeviceException("Asking the reader for an image failed", result);
+            }
+        }
+
+        /// <summary>
+        /// The files on the reader; its system files too when showAllFiles is true.
+        /// </summary>
+        public List<UploadFileListItem> GetFileList(bool showAllFiles)
+        {
+            var fileList = new StringBuilder(65536);
+            int result = OpenDevice();
+            if (result == 0)
+            {
+                var options = new StringBuilder(showAllFiles ? FileListAllOption : string.Empty);
+                result = CodeUtil.Code_GetFileList(_deviceHandle, options, (uint)options.Length, fileList, (uint)fileList.Capacity);
+            }
+
+            if (result != 0)
+            {
+                throw new CodeDeviceException("Reading the reader's file list failed", result);
+            }
+
+            return XmlUtil.getFileListFromXmlString(fileList.ToString());
+        }
+
+        /// <summary>
+        /// Copies the work item's files from the reader into its target folder. A first call with
+        /// no buffer tells the size of each file, the second reads it with progress.
+        /// </summary>
+        public async Task UploadFiles(UploadFileWorkItem workItem)
+        {
+            InUse = true;
+            Progress = 0;
+            ShowProgress = Visibility.Visible;
+            SetDeviceStatus(DeviceStatusOptions.UploadingFile);
+            try
+            {
+                await Task.Run(() =>
+                {
+                    foreach (string fileName in workItem.FileNames)
+                    {
+                        var name = new StringBuilder(fileName);
+                        int length = 0;
+                        int result = CodeUtil.Code_UploadFile(_deviceHandle, name, name.Length, null, ref length, null);
+                        if (result == (int)CodeUtil.Code_Errors.ERR_NOMEM)
+                        {
+                            var buffer = new byte[length];
+                            result = CodeUtil.Code_UploadFile(_deviceHandle, name, name.Length, buffer, ref length, uploadProgressCallback);
+                            if (result == 0)
+                            {
+                                File.WriteAllBytes(Path.Combine(workItem.TargetLocation, fileName), buffer[..length]);
+                            }
+                        }
+
+                        if (result != 0)
+                        {
+                            throw new CodeDeviceException($"Copying {fileName} from the reader failed", result);
+                        }
+                    }
+                });
+                SetDeviceStatus(DeviceStatusOptions.SuccessfulFileUpload);
+            }
+            finally
+            {
+                InUse = false;
+            }
+        }
+
+        /// <summary>
+        /// Erases a file from the reader.
+        /// </summary>
+        public void EraseFile(string fileName)
+        {
+            int result = OpenDevice();
+            if (result == 0)
+            {
+                result = CodeUtil.Code_EraseFile(_deviceHandle, fileName, (uint)fileName.Length);
+            }
+
+            if (result != 0)
+            {
+                throw new CodeDeviceException($"Erasing {fileName} from the reader failed", result);
+            }
         }
 
         #endregion

@@ -237,6 +237,20 @@ internal class XmlUtil
         return ret;
     }
 
+    /// <summary>
+    /// Reads a reader's file list, &lt;FileList&gt;&lt;File Name="" Size="" Time="" Revision=""/&gt;...&lt;/FileList&gt;,
+    /// into list rows; a missing attribute gives an empty field.
+    /// </summary>
+    public static List<UploadFileListItem> getFileListFromXmlString(string xmlString)
+    {
+        var doc = new XmlDocument();
+        doc.LoadXml(xmlString);
+        return doc.SelectNodes("FileList/File").Cast<XmlElement>()
+            .Select(file => new UploadFileListItem(file.GetAttribute("Name"), file.GetAttribute("Size"),
+                file.GetAttribute("Time"), file.GetAttribute("Revision")))
+            .ToList();
+    }
+
     public static void getDeviceListFromXmlString(string xmlString, Dictionary<string, ReaderMethods.CodeDevice> devList)
     {
         XmlDocument doc = new XmlDocument();

@@ -60,7 +60,7 @@ namespace Bravilio.Mvvm.Services
         /// </summary>
         private static void ImageUploadReady()
         {
-            _ = ImageUploadingViewModel.CurrentDevice.DeviceStatus;
+            _ = ViewModelDomainLocator.ImageUploadViewModel.CurrentDevice.DeviceStatus;
         }
 
         /// <summary>

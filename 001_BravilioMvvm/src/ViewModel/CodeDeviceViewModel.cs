@@ -125,8 +125,6 @@ namespace Bravilio.Mvvm.ViewModel
 
         public event ColleaguesEventHandler OnColleagueEvent;
 
-        public event PropertyChangedEventHandler PropertyChanged;
-
         public event PropertyChangedEventHandler DeviceSelectionPropertyChanged;
 
         public event COMHardwareNotify OnCOMHardwareNotifyEvent;
@@ -280,16 +278,9 @@ namespace Bravilio.Mvvm.ViewModel
             // construction this is false. A later construction sees the previous instance.
             this.CanCheckForFirmwareUpgrade = (downloadViewModel != null) && !string.IsNullOrEmpty(downloadViewModel.FD_DownloadFileName);
             this.DeviceSelectionPropertyChanged += this.DeviceSelectionChanged;
+            this.PropertyChanged += this.CodeDeviceViewModel_PropertyChanged;
             // "en-US" becomes "en".
             this.UiCulture = this.UiCulture.Substring(0, 2);
-
-            // CurrentDevice is still null in a new instance, so the singleton becomes the default
-            // instance.
-            defaultInstance = this.CurrentDevice;
-            if (this.CurrentDevice == null)
-            {
-                defaultInstance = CurrentDeviceSingleton.Single;
-            }
 
             // The child view models are static, so each construction replaces them for every
             // caller.
@@ -300,6 +291,16 @@ namespace Bravilio.Mvvm.ViewModel
             explorerViewModel = new FileBrowserTabViewModel(this, DLGService, dialogService.Owner);
             imageVM = new ImageViewModel(this, dialogService as WpfDialogService);
             imageUploadViewModel = new ImageUploadViewModel(this);
+            mainMenuViewModel = new MainMenuViewModel(this, DLGService);
+
+            // CurrentDevice is still null in a new instance, so the singleton, which the image
+            // upload view models create, becomes the default instance.
+            defaultInstance = this.CurrentDevice;
+            if (this.CurrentDevice == null)
+            {
+                defaultInstance = CurrentDeviceSingleton.Single;
+            }
+
             this.CodeDeviceCommInterfaceList = new ObservableCollection<ICodeDeviceComm>();
 
             // The collection is registered with ItemsLock before anything binds to it, because
@@ -797,7 +798,7 @@ namespace Bravilio.Mvvm.ViewModel
         private static MainMenuViewModel mainMenuViewModel;
         private static AdvancedViewModel advancedViewModel;
         private static FileBrowserTabViewModel explorerViewModel;
-        private static ImageViewModel imageVM;
+        internal static ImageViewModel imageVM;
         private static ImageUploadViewModel imageUploadViewModel;
         public bool DevChangeOccurred = false;
         private bool _singleActiveMenuChecked;
@@ -1894,10 +1895,9 @@ namespace Bravilio.Mvvm.ViewModel
             if (this.BackgroundDownloadCurrentFirmware != backgroundCheck)
             {
                 this.BackgroundDownloadCurrentFirmware = backgroundCheck;
-                // PropertyChanged must have a subscriber here. A changed setting is raised with
-                // MainMenuViewModel as sender, while an unchanged one is re-raised on this view
-                // model.
-                this.PropertyChanged(MainMenuViewModel, new PropertyChangedEventArgs("BackgroundDownloadCurrentFirmware"));
+                // A changed setting is raised with MainMenuViewModel as sender, while an unchanged
+                // one is re-raised on this view model.
+                this.OnPropertyChanged(MainMenuViewModel, new PropertyChangedEventArgs("BackgroundDownloadCurrentFirmware"));
             }
             else
             {
@@ -1915,7 +1915,7 @@ namespace Bravilio.Mvvm.ViewModel
             if (this.AutomaticallySearchForFirmware != searchFWFromNowOn)
             {
                 this.AutomaticallySearchForFirmware = searchFWFromNowOn;
-                this.PropertyChanged(MainMenuViewModel, new PropertyChangedEventArgs("AutomaticallySearchForFirmware"));
+                this.OnPropertyChanged(MainMenuViewModel, new PropertyChangedEventArgs("AutomaticallySearchForFirmware"));
             }
             else
             {
@@ -1938,7 +1938,7 @@ namespace Bravilio.Mvvm.ViewModel
             if (this.FirmwareFileNameCheck != validateFromNowOn)
             {
                 this.FirmwareFileNameCheck = validateFromNowOn;
-                this.PropertyChanged(MainMenuViewModel, new PropertyChangedEventArgs("FirmwareFileNameCheck"));
+                this.OnPropertyChanged(MainMenuViewModel, new PropertyChangedEventArgs("FirmwareFileNameCheck"));
             }
             else
             {
@@ -3261,7 +3261,7 @@ namespace Bravilio.Mvvm.ViewModel
             {
                 // Device property changes are re-raised through this view model's PropertyChanged,
                 // with the device as sender.
-                Dispatcher.CurrentDispatcher.Invoke(() => { this.PropertyChanged?.Invoke(sender, e); });
+                Dispatcher.CurrentDispatcher.Invoke(() => { this.OnPropertyChanged(sender, e); });
             }
             catch (Exception exception)
             {

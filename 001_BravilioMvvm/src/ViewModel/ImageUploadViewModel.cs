@@ -54,7 +54,7 @@ public class ImageUploadViewModel : ViewModelBase<ImageUploadViewModel>
     public Domain.CodeDevice CurrentDevice
         {
         get;
-        private set;
+        protected set;
         }
 
     /// <summary>

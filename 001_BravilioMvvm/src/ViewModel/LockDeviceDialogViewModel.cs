@@ -26,6 +26,11 @@ namespace Bravilio.Mvvm.ViewModel
 
         public ICommand OnOKCommand { get; private set; }
 
+        /// <summary>
+        /// True for the lock dialog; the unlock dialog sends the unlock command instead.
+        /// </summary>
+        protected virtual bool IsLock => true;
+
         public ICommand ShowHidePWDCmd { get; private set; }
 
 
@@ -130,7 +135,7 @@ namespace Bravilio.Mvvm.ViewModel
                 if (lockPIN.Length >= 4 && lockPIN.Length <= 8)
                 {
                     // Get the lock/unlock command session
-                    string lockcmd = DP82xUtility.EncryptSignLockCmd(lockPIN, true);
+                    string lockcmd = DP82xUtility.EncryptSignLockCmd(lockPIN, IsLock);
 
                     // We need to indicate that we are setting the lock status, otherwise we get confused when
                     // we get the status back from the device as to if the device is locked or if it is just our 

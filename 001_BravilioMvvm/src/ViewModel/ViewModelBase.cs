@@ -22,6 +22,15 @@ namespace Bravilio.Mvvm.ViewModel
         }
 
         /// <summary>
+        /// Raises PropertyChanged on behalf of another sender, such as a child view model or a
+        /// reader whose change this view model passes on.
+        /// </summary>
+        protected void OnPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            PropertyChanged?.Invoke(sender, e);
+        }
+
+        /// <summary>
         /// Raises PropertyChanged for the named property.
         /// </summary>
         public void RaisePropertyChangedEvent(string propertyName)
