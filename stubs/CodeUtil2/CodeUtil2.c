@@ -6,10 +6,12 @@
  *   - the device list as <CodeDevices><device><type/><path/><devHandle/></device>...</CodeDevices>;
  *   - reader information as <RD><RR SN= MD= HR= DV=/><FW VS= running=/></RD>;
  *   - a reply to each command through the receive-data callback: <Response Val="0" Description="none" />,
- *     with Description="INVAL" for an empty command; the lock commands (CFLKXLK/CFLKXUK with a
- *     PIN part) lock and unlock, and the bare CFLKXLK query answers Val="0" when locked, Val="1" not;
+ *     with Val="1" Description="INVAL" for an empty command; the lock commands (CFLKXLK/CFLKXUK with a
+ *     PIN part) lock and unlock, an unlock only with the PIN part of the lock, and the bare CFLKXLK
+ *     query answers Val="0" when locked, Val="1" not;
  *   - file downloads that read the file and report progress up to 100;
- *   - a keyboard-mode reader switching to HID, announced through the hardware-change callback;
+ *   - a keyboard-mode reader switching to HID, and an HID reader switching to keyboard mode on the
+ *     command RDCMXKB1 (the program's choice), each announced through the hardware-change callback;
  *   - one reader waiting in recovery mode (COM9) and a recovery that reports its progress.
  * Callbacks run on the caller's thread, before the call returns.
  */
@@ -47,6 +49,7 @@ typedef struct {
     char settings[64];
     ReceiveDataNotification receive;
     ImageUploadProgessNotification image;
+    char pin[64];
 } Reader;
 
 static Reader readers[] = {
@@ -157,9 +160,30 @@ static void reply(Reader *reader, const char *text)
         reader->receive(reader->handle, CodeData_Packet, text, (unsigned int)strlen(text));
 }
 
+static void announce_devices(void)
+{
+    char list[4096];
+    device_list(list, sizeof list);
+    if (hardwareChanged)
+        hardwareChanged(0, list, (unsigned int)strlen(list));
+}
+
+/* The PIN part of a lock command: its first half before the 40 hex digits of the hash, the rest after. */
+static void pin_part(const char *cmd, size_t length, char *pin, size_t size)
+{
+    size_t pinLength = length > 47 ? length - 47 : 0;
+    size_t first = pinLength / 2;
+    if (pinLength >= size)
+        pinLength = size - 1;
+    memcpy(pin, cmd + 7, first);
+    memcpy(pin + first, cmd + 7 + first + 40, pinLength - first);
+    pin[pinLength] = 0;
+}
+
 int Code_SendCommand(intptr_t handle, const char *cmd, uint32_t cmdsize)
 {
     Reader *reader = find(handle);
+    char pin[64];
     if (!reader)
         return ERR_NODEV;
     if (!reader->open)
@@ -175,10 +199,24 @@ int Code_SendCommand(intptr_t handle, const char *cmd, uint32_t cmdsize)
                                      : "<Response Val=\"1\" Description=\"unlocked\" />");
         return ERR_NOERR;
     }
-    if (length > 7 && strncmp(cmd, "CFLKXLK", 7) == 0)
+    if (length == 8 && strncmp(cmd, "RDCMXKB1", 8) == 0) {
+        reply(reader, "<Response Val=\"0\" Description=\"none\" />");
+        strcpy(reader->type, "Hid_Keyboard");
+        Code_CloseDevice(handle);
+        announce_devices();
+        return ERR_NOERR;
+    }
+    if (length > 7 && strncmp(cmd, "CFLKXLK", 7) == 0) {
+        pin_part(cmd, length, reader->pin, sizeof reader->pin);
         reader->locked = 1;
-    else if (length > 7 && strncmp(cmd, "CFLKXUK", 7) == 0)
+    } else if (length > 7 && strncmp(cmd, "CFLKXUK", 7) == 0) {
+        pin_part(cmd, length, pin, sizeof pin);
+        if (reader->locked && strcmp(pin, reader->pin) != 0) {
+            reply(reader, "<Response Val=\"1\" Description=\"INVAL\" />");
+            return ERR_NOERR;
+        }
         reader->locked = 0;
+    }
     reply(reader, "<Response Val=\"0\" Description=\"none\" />");
     return ERR_NOERR;
 }
@@ -201,15 +239,12 @@ int Code_GetReaderInfo(intptr_t handle, char *xmlString, uint32_t xmlStringLengt
 int Code_SwitchHidKeyboardToHidVendor(intptr_t devHandle)
 {
     Reader *reader = find(devHandle);
-    char list[4096];
     if (!reader)
         return ERR_NODEV;
     if (strcmp(reader->type, "Hid_Keyboard") != 0)
         return ERR_INVALID;
     strcpy(reader->type, "Hid_Vendor");
-    device_list(list, sizeof list);
-    if (hardwareChanged)
-        hardwareChanged(0, list, (unsigned int)strlen(list));
+    announce_devices();
     return ERR_NOERR;
 }
 

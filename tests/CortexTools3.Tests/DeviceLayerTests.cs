@@ -4,6 +4,9 @@ using System.Text;
 using Bravilio.Mvvm.Domain;
 using Xunit;
 
+// The tests share the reader stand-in's state, so they run one after the other.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace CortexTools3.Tests
 {
     /// <summary>
@@ -87,6 +90,29 @@ namespace CortexTools3.Tests
             Assert.False(XmlUtil.ProcessDeviceResponses(ref failure));
             Assert.False(XmlUtil.ProcessDeviceResponses(ref twoRoots));
             Assert.Equal("<Response Val=\"0\"/>", twoRoots);
+        }
+
+        [Fact]
+        public void AReaderSwitchedToKeyboardModeAndBackIsAnnouncedInEachMode()
+        {
+            var announced = new List<Dictionary<string, ReaderMethods.CodeDevice>>();
+            HardwareDetector.NativeMethods.HWChange changed = (status, list, length) =>
+            {
+                var readers = new Dictionary<string, ReaderMethods.CodeDevice>();
+                XmlUtil.getDeviceListFromXmlString(list.ToString(), readers);
+                announced.Add(readers);
+            };
+            HardwareDetector.NativeMethods.Code_Init2(changed);
+            var handle = new IntPtr(0x1A01);
+
+            ReaderMethods.Code_OpenDevice(handle, receive, null);
+            ReaderMethods.Code_SendCommand(handle, "RDCMXKB1", 8);
+            ReaderMethods.Code_SwitchHidKeyboardToHidVendor(handle);
+            HardwareDetector.NativeMethods.Code_UnInit();
+
+            Assert.Equal(2, announced.Count);
+            Assert.Equal(ReaderMethods.Code_DeviceType.CodeDevice_UsbKb, announced[0]["HID#1A01"].type);
+            Assert.Equal(ReaderMethods.Code_DeviceType.CodeDevice_UsbVendor, announced[1]["HID#1A01"].type);
         }
 
         [Theory]

@@ -138,6 +138,12 @@ namespace Bravilio.Mvvm.Domain
         private const string LockStatusCheckCmd = "CFLKXLK";
 
         /// <summary>
+        /// Puts an HID reader into keyboard mode. No file gives this command; the reader stand-in
+        /// answers the same one.
+        /// </summary>
+        private const string KeyboardModeCmd = "RDCMXKB1";
+
+        /// <summary>
         /// The request for an image, followed by mode, compression level and format:
         /// "RDIMXUP0,50,JPG". No file gives this command; the reader stand-in answers the same one.
         /// </summary>
@@ -556,26 +562,24 @@ namespace Bravilio.Mvvm.Domain
         }
 
         /// <summary>
-        /// Switches a keyboard-mode reader to HID; it then comes back as a new HID device. The
-        /// library has no call for the other way and no file gives a reader command for it, so
-        /// asking for keyboard mode fails with a CodeDeviceException.
+        /// Switches a keyboard-mode reader to HID through the library, or an HID reader to keyboard
+        /// mode with the reader command KeyboardModeCmd; the reader then comes back as a new device
+        /// of the other mode. A reader already in the mode asked for is left as it is.
         /// </summary>
         public async Task SwitchModeAsync(bool toKeyboard)
         {
-            if (toKeyboard)
-            {
-                throw new CodeDeviceException("Switching a reader to keyboard mode is not supported", (int)CodeUtil.Code_Errors.ERR_NOSUPP);
-            }
-
-            if (DeviceType != CommunicationMode.UsbKeyboard && DeviceType != CommunicationMode.UsbKeyboardBaseStation)
+            bool isKeyboard = DeviceType == CommunicationMode.UsbKeyboard || DeviceType == CommunicationMode.UsbKeyboardBaseStation;
+            if (toKeyboard == isKeyboard)
             {
                 return;
             }
 
-            int result = await Task.Run(() => CodeUtil.Code_SwitchHidKeyboardToHidVendor(_deviceHandle));
+            int result = toKeyboard
+                ? await Task.Run(() => TerminalSendData(KeyboardModeCmd))
+                : await Task.Run(() => CodeUtil.Code_SwitchHidKeyboardToHidVendor(_deviceHandle));
             if (result != 0)
             {
-                throw new CodeDeviceException("Switching the reader to HID mode failed", result);
+                throw new CodeDeviceException(toKeyboard ? "Switching the reader to keyboard mode failed" : "Switching the reader to HID mode failed", result);
             }
         }
 

@@ -7,6 +7,7 @@ namespace Bravilio.Mvvm.ViewModel
     using System.Text;
     using System.Threading.Tasks;
     using System.Windows;
+    using System.Windows.Data;
     using System.Windows.Input;
     using Bravilio.Mvvm.Domain;
     using Bravilio.Mvvm.VMDomain;
@@ -21,6 +22,7 @@ namespace Bravilio.Mvvm.ViewModel
         private readonly CodeDeviceViewModel codeDeviceViewModel;
         private readonly IDLGService dlgService;
         private readonly ModelFileBrowsingOperation browsingOperation;
+        private readonly object fileListLock = new object();
 
         public FileBrowserTabViewModel(CodeDeviceViewModel codeDeviceViewModel, IDLGService dlgService, Window owner)
         {
@@ -30,6 +32,9 @@ namespace Bravilio.Mvvm.ViewModel
             this.UploadCommand = new RelayCommand(async () => await this.UploadSelectedFiles(), () => this.ListOfSelectedItems.Count > 0);
             this.EraseCommand = new RelayCommand(this.EraseSelectedFiles, () => this.ListOfSelectedItems.Count > 0);
             this.RefreshCommand = new RelayCommand(this.RefreshFileList);
+
+            // A reader change refreshes the list from the pool thread that rebuilds the reader list.
+            BindingOperations.EnableCollectionSynchronization(this.FileList, this.fileListLock);
         }
 
         /// <summary>
@@ -87,25 +92,28 @@ namespace Bravilio.Mvvm.ViewModel
         /// </summary>
         public void RefreshFileList()
         {
-            this.FileList.Clear();
-            CodeDevice device = this.codeDeviceViewModel.CurrentDevice;
-            if (device == null)
+            lock (this.fileListLock)
             {
-                return;
-            }
-
-            try
-            {
-                foreach (UploadFileListItem item in device.GetFileList(this.ShowAllFiles))
+                this.FileList.Clear();
+                CodeDevice device = this.codeDeviceViewModel.CurrentDevice;
+                if (device == null)
                 {
-                    this.FileList.Add(item);
+                    return;
                 }
 
-                this.SetStatus($"{this.FileList.Count} files on {device.DeviceName}");
-            }
-            catch (CodeDevice.CodeDeviceException exception)
-            {
-                this.SetStatus(exception.ErrorContent);
+                try
+                {
+                    foreach (UploadFileListItem item in device.GetFileList(this.ShowAllFiles))
+                    {
+                        this.FileList.Add(item);
+                    }
+
+                    this.SetStatus($"{this.FileList.Count} files on {device.DeviceName}");
+                }
+                catch (CodeDevice.CodeDeviceException exception)
+                {
+                    this.SetStatus(exception.ErrorContent);
+                }
             }
         }
 
