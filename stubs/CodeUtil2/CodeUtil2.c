@@ -10,6 +10,10 @@
  *     PIN part) lock and unlock, an unlock only with the PIN part of the lock, and the bare CFLKXLK
  *     query answers Val="0" when locked, Val="1" not;
  *   - file downloads that read the file and report progress up to 100;
+ *   - an image on the command RDIMXUP<mode>,<compression>,<format> (the program's choice): a grey
+ *     gradient of 64x48, 32x24 or 96x24 pixels for the modes 0, 1, 2, made here as a JPG, BMP or PGM,
+ *     sent through the image callback at 25, 50, 75 and 100 percent; its properties, <property> XML,
+ *     stand in the JPEG or PGM comment and in the callback's header;
  *   - a keyboard-mode reader switching to HID, and an HID reader switching to keyboard mode on the
  *     command RDCMXKB1 (the program's choice), each announced through the hardware-change callback;
  *   - one reader waiting in recovery mode (COM9) and a recovery that reports its progress.
@@ -180,6 +184,199 @@ static void pin_part(const char *cmd, size_t length, char *pin, size_t size)
     pin[pinLength] = 0;
 }
 
+/* Bytes written to a buffer; what does not fit is counted but dropped. */
+typedef struct {
+    unsigned char *data;
+    size_t length, capacity;
+    unsigned bits;
+    int count;
+} Out;
+
+static void put(Out *o, unsigned value)
+{
+    if (o->length < o->capacity)
+        o->data[o->length] = (unsigned char)value;
+    o->length++;
+}
+
+static void put16(Out *o, unsigned value)
+{
+    put(o, value >> 8);
+    put(o, value & 0xFF);
+}
+
+/* Entropy-coded bits, most significant first, with a 0 stuffed after each 0xFF byte. */
+static void put_bits(Out *o, unsigned value, int n)
+{
+    for (int i = n - 1; i >= 0; i--) {
+        o->bits = ((o->bits << 1) | ((value >> i) & 1)) & 0xFF;
+        if (++o->count == 8) {
+            put(o, o->bits);
+            if (o->bits == 0xFF)
+                put(o, 0);
+            o->bits = 0;
+            o->count = 0;
+        }
+    }
+}
+
+static unsigned grey(int x, int y, int w, int h)
+{
+    return 32 + 191 * (unsigned)(x + y) / (unsigned)(w + h - 2);
+}
+
+/* A baseline grey JPEG whose 8x8 blocks are flat: each block holds only its DC value, coded with
+   a DC table of 4-bit codes (the code is the size category) and an AC table holding only the end
+   of block (code 0). The DC quantizer is 16. */
+static size_t write_jpeg(unsigned char *buffer, size_t capacity, int w, int h, const char *comment)
+{
+    static const unsigned char jfif[] = {'J', 'F', 'I', 'F', 0, 1, 1, 0, 0, 1, 0, 1, 0, 0};
+    Out o = {buffer, 0, capacity, 0, 0};
+    size_t commentLength = strlen(comment);
+    int previous = 0;
+
+    put16(&o, 0xFFD8);
+    put16(&o, 0xFFE0);
+    put16(&o, 16);
+    for (size_t i = 0; i < sizeof jfif; i++)
+        put(&o, jfif[i]);
+    put16(&o, 0xFFFE);
+    put16(&o, (unsigned)commentLength + 2);
+    for (size_t i = 0; i < commentLength; i++)
+        put(&o, (unsigned char)comment[i]);
+    put16(&o, 0xFFDB);
+    put16(&o, 67);
+    put(&o, 0);
+    put(&o, 16);
+    for (int i = 1; i < 64; i++)
+        put(&o, 1);
+    put16(&o, 0xFFC0);
+    put16(&o, 11);
+    put(&o, 8);
+    put16(&o, (unsigned)h);
+    put16(&o, (unsigned)w);
+    put(&o, 1);
+    put(&o, 1);
+    put(&o, 0x11);
+    put(&o, 0);
+    put16(&o, 0xFFC4);
+    put16(&o, 3 + 16 + 12);
+    put(&o, 0x00);
+    for (int i = 1; i <= 16; i++)
+        put(&o, i == 4 ? 12 : 0);
+    for (int i = 0; i < 12; i++)
+        put(&o, (unsigned)i);
+    put16(&o, 0xFFC4);
+    put16(&o, 3 + 16 + 1);
+    put(&o, 0x10);
+    for (int i = 1; i <= 16; i++)
+        put(&o, i == 1 ? 1 : 0);
+    put(&o, 0x00);
+    put16(&o, 0xFFDA);
+    put16(&o, 8);
+    put(&o, 1);
+    put(&o, 1);
+    put(&o, 0x00);
+    put(&o, 0);
+    put(&o, 63);
+    put(&o, 0);
+    for (int by = 0; by < h / 8; by++) {
+        for (int bx = 0; bx < w / 8; bx++) {
+            int dc = ((int)grey(bx, by, w / 8, h / 8) - 128) / 2;
+            int diff = dc - previous;
+            int magnitude = diff < 0 ? -diff : diff;
+            int size = 0;
+            previous = dc;
+            while (magnitude >> size)
+                size++;
+            put_bits(&o, (unsigned)size, 4);
+            if (size)
+                put_bits(&o, (unsigned)(diff < 0 ? diff + (1 << size) - 1 : diff), size);
+            put_bits(&o, 0, 1);
+        }
+    }
+    if (o.count)
+        put_bits(&o, 0xFF, 8 - o.count);
+    put16(&o, 0xFFD9);
+    return o.length <= capacity ? o.length : 0;
+}
+
+static void put_le(unsigned char *at, unsigned value, int bytes)
+{
+    for (int i = 0; i < bytes; i++)
+        at[i] = (unsigned char)(value >> (8 * i));
+}
+
+/* A 24-bit bottom-up BMP. */
+static size_t write_bmp(unsigned char *buffer, size_t capacity, int w, int h)
+{
+    unsigned stride = ((unsigned)w * 3 + 3) & ~3u;
+    size_t size = 54 + (size_t)stride * (unsigned)h;
+    if (size > capacity)
+        return 0;
+    memset(buffer, 0, size);
+    buffer[0] = 'B';
+    buffer[1] = 'M';
+    put_le(buffer + 2, (unsigned)size, 4);
+    put_le(buffer + 10, 54, 4);
+    put_le(buffer + 14, 40, 4);
+    put_le(buffer + 18, (unsigned)w, 4);
+    put_le(buffer + 22, (unsigned)h, 4);
+    put_le(buffer + 26, 1, 2);
+    put_le(buffer + 28, 24, 2);
+    put_le(buffer + 34, stride * (unsigned)h, 4);
+    for (int y = 0; y < h; y++)
+        for (int x = 0; x < w; x++)
+            memset(buffer + 54 + (size_t)(h - 1 - y) * stride + 3 * (size_t)x, (int)grey(x, y, w, h), 3);
+    return size;
+}
+
+/* A binary PGM with the properties as its comment line. */
+static size_t write_pgm(unsigned char *buffer, size_t capacity, int w, int h, const char *comment)
+{
+    int header = snprintf((char *)buffer, capacity, "P5\n# %s\n%d %d\n255\n", comment, w, h);
+    size_t size = (size_t)header + (size_t)w * (size_t)h;
+    if (header < 0 || size > capacity)
+        return 0;
+    for (int y = 0; y < h; y++)
+        for (int x = 0; x < w; x++)
+            buffer[(size_t)header + (size_t)y * (size_t)w + (size_t)x] = (unsigned char)grey(x, y, w, h);
+    return size;
+}
+
+/* Answers RDIMXUP<mode>,<compression>,<format>; 0 when the request is not one. */
+static int send_image(Reader *reader, const char *request)
+{
+    static const int widths[] = {64, 32, 96}, heights[] = {48, 24, 24};
+    static unsigned char image[16384];
+    char header[256], format[8];
+    int mode, compression;
+    size_t size;
+
+    if (sscanf(request, "%d,%d,%7s", &mode, &compression, format) != 3 || mode < 0 || mode > 2)
+        return 0;
+    int w = widths[mode], h = heights[mode];
+    snprintf(header, sizeof header,
+             "<property><ImageWidth>%d</ImageWidth><ImageHeight>%d</ImageHeight>"
+             "<capture><exposure>120</exposure><gain>2</gain></capture></property>", w, h);
+    if (strcmp(format, "JPG") == 0)
+        size = write_jpeg(image, sizeof image, w, h, header);
+    else if (strcmp(format, "BMP") == 0)
+        size = write_bmp(image, sizeof image, w, h);
+    else if (strcmp(format, "PGM") == 0)
+        size = write_pgm(image, sizeof image, w, h, header);
+    else
+        return 0;
+
+    reply(reader, "<Response Val=\"0\" Description=\"none\" />");
+    if (reader->image) {
+        for (int progress = 25; progress < 100; progress += 25)
+            reader->image(reader->handle, (intptr_t)header, (uint16_t)strlen(header), 0, 0, progress);
+        reader->image(reader->handle, (intptr_t)header, (uint16_t)strlen(header), (intptr_t)image, (int)size, 100);
+    }
+    return 1;
+}
+
 int Code_SendCommand(intptr_t handle, const char *cmd, uint32_t cmdsize)
 {
     Reader *reader = find(handle);
@@ -204,6 +401,14 @@ int Code_SendCommand(intptr_t handle, const char *cmd, uint32_t cmdsize)
         strcpy(reader->type, "Hid_Keyboard");
         Code_CloseDevice(handle);
         announce_devices();
+        return ERR_NOERR;
+    }
+    if (length > 7 && length < 64 && strncmp(cmd, "RDIMXUP", 7) == 0) {
+        char request[64];
+        memcpy(request, cmd + 7, length - 7);
+        request[length - 7] = 0;
+        if (!send_image(reader, request))
+            reply(reader, "<Response Val=\"1\" Description=\"INVAL\" />");
         return ERR_NOERR;
     }
     if (length > 7 && strncmp(cmd, "CFLKXLK", 7) == 0) {

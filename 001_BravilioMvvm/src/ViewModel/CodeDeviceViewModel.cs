@@ -3218,7 +3218,7 @@ namespace Bravilio.Mvvm.ViewModel
         {
             try
             {
-                if (Dispatcher.CurrentDispatcher.CheckAccess())
+                if (Application.Current.Dispatcher.CheckAccess())
                 {
                     OnUploadImgProgress?.Invoke(sender, progress);
                 }
@@ -3273,7 +3273,7 @@ namespace Bravilio.Mvvm.ViewModel
         {
             try
             {
-                if (Dispatcher.CurrentDispatcher.CheckAccess())
+                if (Application.Current.Dispatcher.CheckAccess())
                 {
                     OnUploadImageCompleted?.Invoke(sender, imageData, imageDataLength, imageType);
                 }
