@@ -16,7 +16,11 @@
  *     stand in the JPEG or PGM comment and in the callback's header;
  *   - a keyboard-mode reader switching to HID, and an HID reader switching to keyboard mode on the
  *     command RDCMXKB1 (the program's choice), each announced through the hardware-change callback;
- *   - one reader waiting in recovery mode (COM9) and a recovery that reports its progress.
+ *   - one reader waiting in recovery mode (COM9) and a recovery that reports its progress;
+ *   - the files on the HID reader: a file list as <FileList><File Name= Size= Time= Revision=/>...</FileList>
+ *     (its system files too with the option "all"), a file copied from the reader (a call without a
+ *     buffer, or one too small, gives ERR_NOMEM and the size), and erasing; a file the reader does not
+ *     hold gives ERR_NODATA.
  * Callbacks run on the caller's thread, before the call returns.
  */
 #include <dirent.h>
@@ -31,7 +35,7 @@ typedef int (*ImageUploadProgessNotification)(intptr_t devHandle, intptr_t xmlHe
 typedef int (*DownloadProgressNotification)(intptr_t devHandle, int status, int progress);
 
 /* Code_Errors */
-enum { ERR_NOERR = 0, ERR_INVALID = 1, ERR_NODEV = 2, ERR_NOMEM = 3, ERR_NOTCONNECTED = 7, ERR_NOSUPP = 8 };
+enum { ERR_NOERR = 0, ERR_INVALID = 1, ERR_NODEV = 2, ERR_NOMEM = 3, ERR_NODATA = 4, ERR_NOTCONNECTED = 7, ERR_NOSUPP = 8 };
 /* CodeFileDownloadStatus */
 enum { FileDownloadError = -1, FileDownloading = 0, FileInstalling = 1, DeviceRebooting = 2, FileComplete = 5,
        FLASH_INITIALIZED = 8, FLASH_IN_PROGRESS = 9, FLASH_SUCCESS = 10, FLASH_FAILURE = 11 };
@@ -494,6 +498,95 @@ int Code_DownloadFile(intptr_t devHandle, const char *fileName, uint32_t fileNam
         progressCallback(devHandle, FileComplete, 100);
     }
     return CODE_SUCCESS;
+}
+
+/* The files of the HID reader; a system file is listed only with the option "all". */
+typedef struct {
+    const char *name;
+    int size;
+    const char *time;
+    int revision;
+    int system;
+    int erased;
+} ReaderFile;
+
+static ReaderFile files[] = {
+    {"logo.jpg", 1536, "2026-11-02T09:30:00Z", 3, 0, 0},
+    {"startup.js", 412, "2026-10-15T14:05:00Z", 1, 0, 0},
+    {"readme.txt", 128, "2026-09-01T08:00:00Z", 2, 0, 0},
+    {"app.bin", 4096, "2026-08-20T12:00:00Z", 7, 1, 0},
+};
+#define FILE_COUNT ((int)(sizeof(files) / sizeof(files[0])))
+
+static ReaderFile *find_file(Reader *reader, const char *name, size_t length)
+{
+    if (!reader || reader->handle != 0x1A01)
+        return 0;
+    for (int i = 0; i < FILE_COUNT; i++)
+        if (!files[i].erased && strlen(files[i].name) == length && strncmp(files[i].name, name, length) == 0)
+            return &files[i];
+    return 0;
+}
+
+int Code_GetFileList(intptr_t handle, const char *options, uint32_t optionsLength, char *fileList, uint32_t fileListLength)
+{
+    Reader *reader = find(handle);
+    char list[2048];
+    size_t used;
+    int all = options && optionsLength == 3 && strncmp(options, "all", 3) == 0;
+    if (!reader)
+        return ERR_NODEV;
+    if (!reader->open)
+        return ERR_NOTCONNECTED;
+    used = (size_t)snprintf(list, sizeof list, "<FileList>");
+    for (int i = 0; reader->handle == 0x1A01 && i < FILE_COUNT; i++)
+        if (!files[i].erased && (all || !files[i].system))
+            used += (size_t)snprintf(list + used, sizeof list - used,
+                                     "<File Name=\"%s\" Size=\"%d\" Time=\"%s\" Revision=\"%d\"/>",
+                                     files[i].name, files[i].size, files[i].time, files[i].revision);
+    snprintf(list + used, sizeof list - used, "</FileList>");
+    return copy_out(fileList, fileListLength, list);
+}
+
+/* Copies a file from the reader: its bytes count up from its first letter. */
+int Code_UploadFile(intptr_t handle, const char *fileName, int fileNameLength, unsigned char *buffer, int *bufferLength,
+                    DownloadProgressNotification progressCallback)
+{
+    Reader *reader = find(handle);
+    ReaderFile *file;
+    if (!reader)
+        return ERR_NODEV;
+    if (!reader->open)
+        return ERR_NOTCONNECTED;
+    if (!fileName || fileNameLength < 0 || !(file = find_file(reader, fileName, (size_t)fileNameLength)))
+        return ERR_NODATA;
+    if (!buffer || *bufferLength < file->size) {
+        *bufferLength = file->size;
+        return ERR_NOMEM;
+    }
+    for (int i = 0; i < file->size; i++) {
+        buffer[i] = (unsigned char)(file->name[0] + i);
+        if (progressCallback && (i + 1) % 512 == 0)
+            progressCallback(handle, FileDownloading, (i + 1) * 100 / file->size);
+    }
+    if (progressCallback)
+        progressCallback(handle, FileComplete, 100);
+    *bufferLength = file->size;
+    return ERR_NOERR;
+}
+
+int Code_EraseFile(intptr_t handle, const char *fileName, uint32_t fileNameLength)
+{
+    Reader *reader = find(handle);
+    ReaderFile *file;
+    if (!reader)
+        return ERR_NODEV;
+    if (!reader->open)
+        return ERR_NOTCONNECTED;
+    if (!fileName || !(file = find_file(reader, fileName, fileNameLength)))
+        return ERR_NODATA;
+    file->erased = 1;
+    return ERR_NOERR;
 }
 
 int Code_GetVersionString(char *version, uint32_t length)
