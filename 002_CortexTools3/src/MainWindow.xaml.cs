@@ -1169,6 +1169,11 @@ namespace CortexTools3
             }
         }
 
+        private void HelpAboutMenu_Click(object sender, RoutedEventArgs e)
+        {
+            new AboutWindow { Owner = this }.ShowDialog();
+        }
+
         private void MainListBoxMulti_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             // With zero or one selection, the single selected device is flagged IsSelected. With

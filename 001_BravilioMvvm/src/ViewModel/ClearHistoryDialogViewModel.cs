@@ -1,6 +1,5 @@
 namespace Bravilio.Mvvm.ViewModel
 {
-    using System;
     using System.Collections.Generic;
     using System.Linq;
     using Bravilio.Mvvm.Domain;
@@ -10,16 +9,21 @@ namespace Bravilio.Mvvm.ViewModel
     /// </summary>
     public class ClearHistoryDialogViewModel : ViewModelBase<ClearHistoryDialogViewModel>
     {
+        private readonly MostRecentlyUsed barcodeFiles = new MostRecentlyUsed(MRUType.MRUBarcodeFiles);
+        private readonly MostRecentlyUsed barcodeFolders = new MostRecentlyUsed(MRUType.MRUBarcodeFolder);
+
         /// <summary>
         /// The terminal command history is the one the terminal shows, so clearing it empties the
-        /// terminal's list as well.
+        /// terminal's list as well. The barcode folders go with the barcode files, whose name they
+        /// share.
         /// </summary>
         public ClearHistoryDialogViewModel(MostRecentlyUsed terminalCommands)
         {
-            foreach (MRUType type in Enum.GetValues(typeof(MRUType)))
-            {
-                this.Histories.Add(type == MRUType.MRUTerminalCommands ? terminalCommands : new MostRecentlyUsed(type));
-            }
+            this.Histories.Add(new MostRecentlyUsed(MRUType.MRUDownloadFiles));
+            this.Histories.Add(terminalCommands);
+            this.Histories.Add(this.barcodeFiles);
+            this.Histories.Add(new MostRecentlyUsed(MRUType.MRUBarcodeStatements));
+            this.Histories.Add(new MostRecentlyUsed(MRUType.MRUBarcodeOverrideCaption));
         }
 
         /// <summary>
@@ -32,7 +36,13 @@ namespace Bravilio.Mvvm.ViewModel
         /// </summary>
         public void ClearCheckedHistories()
         {
-            foreach (MostRecentlyUsed history in this.Histories.Where(history => history.IsChecked))
+            var cleared = this.Histories.Where(history => history.IsChecked).ToList();
+            if (this.barcodeFiles.IsChecked)
+            {
+                cleared.Add(this.barcodeFolders);
+            }
+
+            foreach (MostRecentlyUsed history in cleared)
             {
                 // A history is read before it is cleared, so that its saved entries are removed.
                 _ = history.Items;
