@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using Bravilio.Mvvm.Domain;
+using Bravilio.Mvvm.ViewModel;
 using Xunit;
 
 // The tests share the reader stand-in's state, so they run one after the other.
@@ -48,7 +49,7 @@ namespace CortexTools3.Tests
             var reader = ListedReaders()["HID#1A01"];
             Assert.Equal(0, ReaderMethods.Code_OpenDevice(reader.devHandleptr, receive, null));
 
-            ReaderMethods.Code_SendCommand(reader.devHandleptr, AdvancedTabCMDs.Save, (uint)AdvancedTabCMDs.Save.Length);
+            ReaderMethods.Code_SendCommand(reader.devHandleptr, AdvancedViewModel.AdvancedTabCMDs.Save, (uint)AdvancedViewModel.AdvancedTabCMDs.Save.Length);
             ReaderMethods.Code_CloseDevice(reader.devHandleptr);
 
             string reply = Assert.Single(replies);

@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Text;
+using AddressValueComparer = Bravilio.Mvvm.Domain.ConfigurationManager.AddressValueComparer;
 
 namespace Bravilio.Mvvm.Configuration
 {

@@ -7,7 +7,8 @@ public enum DPConditionState
 	Never,
 	Always,
 	IfSecure,
-	IfNotSecure
+	IfNotSecure,
+	NONE
 }
 
 [Serializable]

@@ -155,7 +155,7 @@ namespace Bravilio.Mvvm.Domain
         /// Equality of address entries as the reader reports them versus the defaults, with special
         /// cases for command characters, bit ranges and the "2d" address.
         /// </summary>
-        class AddressValueComparer : IEqualityComparer<SettingAddrNValues>
+        internal class AddressValueComparer : IEqualityComparer<SettingAddrNValues>
         {
             private enum CompareReturnType { RETURNFALSE, RETURNTRUE, NOMATCHFOUND };
             /// <summary>
@@ -322,11 +322,12 @@ namespace Bravilio.Mvvm.Domain
             }
         }
 
-        class ConfigListItem
+        public class ConfigListItem
         {
             public string ConfigOptionID { get; set; }
             public string DisplayString { get; set; }
             public Control DisplayControl { get; set; }
+            public bool IsSelected { get; set; }
             public override string ToString()
             {
                 return DisplayString;

@@ -13,6 +13,7 @@ using System.Windows.Automation;
 using System.Windows.Automation.Peers;
 using Ionic.Zlib;
 using Bravilio.Mvvm.Configuration;
+using ConfigDependencyType = Bravilio.Mvvm.Domain.ConfigurationFactory.DependentPropertyType;
 using System.Windows.Automation.Provider;
 
 namespace Bravilio.Mvvm.Domain
@@ -29,7 +30,7 @@ namespace Bravilio.Mvvm.Domain
         /// List&lt;Setting&gt;; any failure is shown in a message box and the method returns
         /// whatever isChecked held at that point.
         /// </summary>
-        private bool IsConfigCheckBoxChecked(object dataContext, bool defaults,bool addBitValue)
+        private bool IsConfigCheckBoxChecked(object dataContext, bool defaults = false, bool addBitValue = false)
         {
             // The cast throws for any other data context type, and the catch below then reports it
             // in a message box.

@@ -178,7 +178,7 @@ namespace Bravilio.Mvvm.Domain
 			device.GetConfigSettings = false;
 			ConfigUpdate8200ReaderCurrentCtrls();
 			ConfigUpdateUI8200();
-			ConfigurationFactory.LoadPrefixAndSuffix(configPrefixList, configSuffixList, DoSplitOnPrefixSuffix: true, LoadConfigInCBs: true, Loading8200: false);
+			ConfigurationFactory.LoadPrefixAndSuffix(configPrefixList, configSuffixList, true, true, false);
 			SelectedItem = configDifferenceFrmDefault;
 			AppStateLabel.Text = ResourceLibrary.LocalResources.MainWindowRes.StausGetConfigSuccess;
 		}
@@ -349,7 +349,7 @@ namespace Bravilio.Mvvm.Domain
 						// Checked event, so the previous output text is removed here instead.
 						if (_configXMLFileCtrls[num].IsChecked == true)
 						{
-							ConfigRemoveAllFromOutputTextTab(null, RemoveOnSingleCheck: true);
+							ConfigRemoveAllFromOutputTextTab(null, true);
 						}
 						_configXMLFileCtrls[num].IsChecked = true;
 						_configXMLFileCtrlSelIndex = num;
@@ -410,7 +410,7 @@ namespace Bravilio.Mvvm.Domain
 			}
 		}
 
-		private string GetConfigStringLocale(string valID, ConfigSettingsLocale IDType, bool AppendDefChars)
+		private string GetConfigStringLocale(string valID, ConfigSettingsLocale IDType = ConfigSettingsLocale.Text, bool AppendDefChars = false)
 		{
 			try
 			{

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Bravilio.Mvvm.Domain
 {
@@ -25,6 +26,72 @@ namespace Bravilio.Mvvm.Domain
     {
         Keyboard,
         HIDNativeVCOM
+    }
+
+    /// <summary>
+    /// Where characters are inserted into the barcode.
+    /// </summary>
+    public enum DPInsertCharInBarcodeTypes
+    {
+        StartOfBarcode,
+        EndOfBarcode,
+        SpecificPos
+    }
+
+    /// <summary>
+    /// What a parsing condition tests.
+    /// </summary>
+    public enum DPConditionTypes
+    {
+        Symbology8200,
+        SimpleParsingCondSymbology82X
+    }
+
+    /// <summary>
+    /// The operations of a parsing rule. No code names one, so it has no members.
+    /// </summary>
+    public enum DPOperationTypes
+    {
+    }
+
+    /// <summary>
+    /// The kinds of barcode length condition. No code names one, so it has no members.
+    /// </summary>
+    public enum DPBarcodeLenTypes
+    {
+    }
+
+    /// <summary>
+    /// The kinds of barcode data condition. No code names one, so it has no members.
+    /// </summary>
+    public enum DPBarcodeDataTypes
+    {
+    }
+
+    /// <summary>
+    /// The data formatting operations of a simple parsing rule.
+    /// </summary>
+    public enum SPDfOperationTypes
+    {
+        InsertPrefix,
+        InsertSuffix,
+        InsertCharacterInBarcode
+    }
+
+    /// <summary>
+    /// The special operations of a simple parsing rule. No code names one, so it has no members.
+    /// </summary>
+    public enum SPSmOperationTypes
+    {
+    }
+
+    /// <summary>
+    /// Where the AIM identifier is inserted, relative to the prefix.
+    /// </summary>
+    public enum SPDfInsertAimIdTypes
+    {
+        BeforePrefix,
+        AfterPrefix
     }
 
     /// <summary>
@@ -62,5 +129,25 @@ namespace Bravilio.Mvvm.Domain
         /// The symbologies of an 82x reader by name. No file gives the entries, so it is empty.
         /// </summary>
         public static Dictionary<string, DP8200SymbologyProp> dicDP82xSymbologies { get; } = new Dictionary<string, DP8200SymbologyProp>();
+    }
+
+    /// <summary>
+    /// Helpers of the simple parsing rules.
+    /// </summary>
+    public static class SimpleParsingUtility
+    {
+        /// <summary>
+        /// The symbologies whose bits are set in the two masks; all of them when both masks have
+        /// every bit set.
+        /// </summary>
+        public static Dictionary<string, DP8200SymbologyProp> CreateSymbologyPropDictionaryFromSymbValues(uint symbValue, uint symbExValue, out bool isAllSymbologies)
+        {
+            isAllSymbologies = symbValue == uint.MaxValue && symbExValue == uint.MaxValue;
+            return DPConstants8200.dicDP82xSymbologies
+                .Where(entry => entry.Value.IsExtendedSymbology
+                    ? entry.Value.SymbologyEx.HasValue && (symbExValue & (uint)entry.Value.SymbologyEx) != 0
+                    : entry.Value.Symbology.HasValue && (symbValue & (uint)entry.Value.Symbology) != 0)
+                .ToDictionary(entry => entry.Key, entry => entry.Value);
+        }
     }
 }

@@ -1,6 +1,7 @@
 using System.Windows.Controls;
 using System.Collections.Generic;
 using Bravilio.Mvvm.Configuration;
+using ConfigDependencyType = Bravilio.Mvvm.Domain.ConfigurationFactory.DependentPropertyType;
 
 namespace Bravilio.Mvvm.Domain
 {

@@ -5,6 +5,8 @@ using System.Linq;
 using System.Windows.Input;
 using Bravilio.Mvvm.Domain;
 using Bravilio.Mvvm.VMDomain;
+using ConfigDependencyType = Bravilio.Mvvm.Domain.ConfigurationFactory.DependentPropertyType;
+using ConfigListItem = Bravilio.Mvvm.Domain.ConfigurationManager.ConfigListItem;
 using ResourceLibrary.Brand.Properties;
 using Bravilio.Mvvm.Configuration;
 using System.Windows.Controls;
@@ -32,18 +34,6 @@ namespace Bravilio.Mvvm.ViewModel
       Symbols,
       KeyBoardChars,
       BinaryKeyBoardChars,
-    }
-
-    public enum ConfigSettingsValueType
-    {
-      defaultValue,
-      value,
-      bitCommand,
-      bitValue,
-      commandChar,
-      bitRange,
-      bitRangeValue,
-      mnemonic,
     }
 
     public class PrefixSuffix
@@ -598,7 +588,7 @@ namespace Bravilio.Mvvm.ViewModel
     /// mnemonics. The BinaryKeyBoardChars entries are used only by reverse lookups while parsing
     /// reader responses, and the category-filtered properties never list them.
     /// </summary>
-    private Dictionary<PrefixSuffix, string> GetConfigPSDictionaryItems()
+    internal static Dictionary<PrefixSuffix, string> GetConfigPSDictionaryItems()
     {
       var DicPrefixSuffixT = new Dictionary<PrefixSuffix, string>()
         {
@@ -1890,6 +1880,44 @@ namespace Bravilio.Mvvm.ViewModel
         ConfigUpdateDifferencesFromDefault(e.AddedItems[0], e);
 
         // enable and disable dependencies
+        EnableDisableDependencyItems();
+      }
+      catch (Exception ex)
+      {
+        dialogService.Show(ex.Message);
+      }
+    }
+
+    /// <summary>
+    /// Stores the radio button's setting, then updates the differences and the dependent controls,
+    /// as a combo box change does.
+    /// </summary>
+    private void ConfigRadioButtonSettingChanged(object sender, RoutedEventArgs e)
+    {
+      try
+      {
+        var radioButton = (RadioButton)sender;
+        ConfigUpdateRadioBtnState(radioButton.DataContext, radioButton.IsChecked == true);
+        ConfigUpdateDifferencesFromDefault(sender, e);
+        EnableDisableDependencyItems();
+      }
+      catch (Exception ex)
+      {
+        dialogService.Show(ex.Message);
+      }
+    }
+
+    /// <summary>
+    /// Stores the check box's setting, then updates the differences and the dependent controls, as
+    /// a combo box change does.
+    /// </summary>
+    private void ConfigCheckButtonSettingChanged(object sender, RoutedEventArgs e)
+    {
+      try
+      {
+        var checkBox = (CheckBox)sender;
+        ConfigUpdateCheckBtnState(checkBox.DataContext, checkBox.IsChecked == true);
+        ConfigUpdateDifferencesFromDefault(sender, e);
         EnableDisableDependencyItems();
       }
       catch (Exception ex)
