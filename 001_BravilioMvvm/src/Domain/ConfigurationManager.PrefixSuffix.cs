@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 using Bravilio.Mvvm.ViewModel;
 using Bravilio.Mvvm.VMDomain;
 
@@ -202,35 +203,26 @@ namespace Bravilio.Mvvm.Domain
             return configLstOutputTextFormat.Items.Cast<ConfigPSListItem>().Where(item => item.PSFontWeight != "Bold" && predicate(item)).ToList();
         }
 
-        /// <summary>
-        /// Stores the radio button's setting, then updates the differences and the dependent
-        /// controls, as a combo box change does.
-        /// </summary>
         private void ConfigRadioButtonSettingChanged(object sender, RoutedEventArgs e)
         {
-            try
-            {
-                var radioButton = (RadioButton)sender;
-                ConfigUpdateRadioBtnState(radioButton.DataContext, radioButton.IsChecked == true);
-                ConfigUpdateDifferencesFromDefault(sender, e);
-                EnableDisableDependencyItems();
-            }
-            catch (Exception x)
-            {
-                MessageBox.Show(x.Message);
-            }
+            ConfigToggleSettingChanged(sender, e, ConfigUpdateRadioBtnState);
+        }
+
+        private void ConfigCheckButtonSettingChanged(object sender, RoutedEventArgs e)
+        {
+            ConfigToggleSettingChanged(sender, e, ConfigUpdateCheckBtnState);
         }
 
         /// <summary>
-        /// Stores the check box's setting, then updates the differences and the dependent controls,
-        /// as a combo box change does.
+        /// Stores the radio button's or check box's setting, then updates the differences and the
+        /// dependent controls, as a combo box change does.
         /// </summary>
-        private void ConfigCheckButtonSettingChanged(object sender, RoutedEventArgs e)
+        private void ConfigToggleSettingChanged(object sender, RoutedEventArgs e, Action<object, bool> updateState)
         {
             try
             {
-                var checkBox = (CheckBox)sender;
-                ConfigUpdateCheckBtnState(checkBox.DataContext, checkBox.IsChecked == true);
+                var toggle = (ToggleButton)sender;
+                updateState(toggle.DataContext, toggle.IsChecked == true);
                 ConfigUpdateDifferencesFromDefault(sender, e);
                 EnableDisableDependencyItems();
             }
