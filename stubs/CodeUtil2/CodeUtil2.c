@@ -8,7 +8,9 @@
  *   - a reply to each command through the receive-data callback: <Response Val="0" Description="none" />,
  *     with Val="1" Description="INVAL" for an empty command; the lock commands (CFLKXLK/CFLKXUK with a
  *     PIN part) lock and unlock, an unlock only with the PIN part of the lock, and the bare CFLKXLK
- *     query answers Val="0" when locked, Val="1" not;
+ *     query answers Val="0" when locked, Val="1" not; a lock command too long for a PIN is INVAL;
+ *   - a clock per reader (the program's choice): CKDTPDT"yyyy-MM-dd HH:mm:ss" sets it, CKDTGDT answers
+ *     <Response Val="0" Description="yyyy-MM-dd HH:mm:ss" /> with the time it holds now;
  *   - file downloads that read the file and report progress up to 100;
  *   - an image on the command RDIMXUP<mode>,<compression>,<format> (the program's choice): a grey
  *     gradient of 64x48, 32x24 or 96x24 pixels for the modes 0, 1, 2, made here as a JPG, BMP or PGM,
@@ -27,6 +29,7 @@
 #include <stdint.h>
 #include <stdio.h>
 #include <string.h>
+#include <time.h>
 
 typedef void (*HWChange)(int status, char *deviceList, unsigned int deviceListLength);
 typedef int (*ReceiveDataNotification)(intptr_t devHandle, int type, const char *buffer, unsigned int bufSize);
@@ -58,6 +61,8 @@ typedef struct {
     ReceiveDataNotification receive;
     ImageUploadProgessNotification image;
     char pin[64];
+    int pinLength;
+    time_t clockOffset;
 } Reader;
 
 static Reader readers[] = {
@@ -176,16 +181,41 @@ static void announce_devices(void)
         hardwareChanged(0, list, (unsigned int)strlen(list));
 }
 
-/* The PIN part of a lock command: its first half before the 40 hex digits of the hash, the rest after. */
-static void pin_part(const char *cmd, size_t length, char *pin, size_t size)
+/* The PIN part of a lock command, its first half before the 40 hex digits of the hash and the rest after,
+   whose bytes may hold a 0; its length, or -1 when it does not fit. */
+static int pin_part(const char *cmd, size_t length, char *pin, size_t size)
 {
     size_t pinLength = length > 47 ? length - 47 : 0;
     size_t first = pinLength / 2;
-    if (pinLength >= size)
-        pinLength = size - 1;
+    if (pinLength > size)
+        return -1;
     memcpy(pin, cmd + 7, first);
     memcpy(pin + first, cmd + 7 + first + 40, pinLength - first);
-    pin[pinLength] = 0;
+    return (int)pinLength;
+}
+
+/* Answers CKDTGDT with the reader's time, or sets it from CKDTPDT"yyyy-MM-dd HH:mm:ss". */
+static void reader_clock(Reader *reader, const char *cmd, size_t length)
+{
+    char text[96];
+    struct tm date = {0};
+    time_t now = time(0);
+    if (length == 7 && strncmp(cmd, "CKDTGDT", 7) == 0) {
+        time_t held = now + reader->clockOffset;
+        strftime(text, sizeof text, "<Response Val=\"0\" Description=\"%Y-%m-%d %H:%M:%S\" />", localtime(&held));
+        reply(reader, text);
+        return;
+    }
+    if (length == 28 && sscanf(cmd, "CKDTPDT\"%4d-%2d-%2d %2d:%2d:%2d\"", &date.tm_year, &date.tm_mon, &date.tm_mday,
+                               &date.tm_hour, &date.tm_min, &date.tm_sec) == 6) {
+        date.tm_year -= 1900;
+        date.tm_mon -= 1;
+        date.tm_isdst = -1;
+        reader->clockOffset = mktime(&date) - now;
+        reply(reader, "<Response Val=\"0\" Description=\"none\" />");
+        return;
+    }
+    reply(reader, "<Response Val=\"1\" Description=\"INVAL\" />");
 }
 
 /* Bytes written to a buffer; what does not fit is counted but dropped. */
@@ -390,7 +420,7 @@ int Code_SendCommand(intptr_t handle, const char *cmd, uint32_t cmdsize)
     if (!reader->open)
         return ERR_NOTCONNECTED;
 
-    size_t length = cmd ? strnlen(cmd, cmdsize) : 0;
+    size_t length = cmd ? cmdsize : 0;
     if (length == 0) {
         reply(reader, "<Response Val=\"1\" Description=\"INVAL\" />");
         return ERR_NOERR;
@@ -415,15 +445,23 @@ int Code_SendCommand(intptr_t handle, const char *cmd, uint32_t cmdsize)
             reply(reader, "<Response Val=\"1\" Description=\"INVAL\" />");
         return ERR_NOERR;
     }
-    if (length > 7 && strncmp(cmd, "CFLKXLK", 7) == 0) {
-        pin_part(cmd, length, reader->pin, sizeof reader->pin);
+    if (length >= 7 && strncmp(cmd, "CKDT", 4) == 0) {
+        reader_clock(reader, cmd, length);
+        return ERR_NOERR;
+    }
+    int lock = length > 7 && strncmp(cmd, "CFLKXLK", 7) == 0;
+    int unlock = length > 7 && strncmp(cmd, "CFLKXUK", 7) == 0;
+    int pinLength = lock || unlock ? pin_part(cmd, length, pin, sizeof pin) : 0;
+    if (pinLength < 0 || (unlock && reader->locked && (pinLength != reader->pinLength
+                                                       || memcmp(pin, reader->pin, (size_t)pinLength) != 0))) {
+        reply(reader, "<Response Val=\"1\" Description=\"INVAL\" />");
+        return ERR_NOERR;
+    }
+    if (lock) {
+        memcpy(reader->pin, pin, (size_t)pinLength);
+        reader->pinLength = pinLength;
         reader->locked = 1;
-    } else if (length > 7 && strncmp(cmd, "CFLKXUK", 7) == 0) {
-        pin_part(cmd, length, pin, sizeof pin);
-        if (reader->locked && strcmp(pin, reader->pin) != 0) {
-            reply(reader, "<Response Val=\"1\" Description=\"INVAL\" />");
-            return ERR_NOERR;
-        }
+    } else if (unlock) {
         reader->locked = 0;
     }
     reply(reader, "<Response Val=\"0\" Description=\"none\" />");

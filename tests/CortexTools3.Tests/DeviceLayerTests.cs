@@ -83,6 +83,22 @@ namespace CortexTools3.Tests
         }
 
         [Fact]
+        public void TheDateSetIsTheOneTheNextDateQueryAnswers()
+        {
+            var handle = new IntPtr(0x1A01);
+            // As AdvancedViewModel.SetReaderTime sends it, then the date query of the Set time probe.
+            string setDate = "CKDTPDT\"2024-03-03 14:05:09\"";
+
+            ReaderMethods.Code_OpenDevice(handle, receive, null);
+            ReaderMethods.Code_SendCommand(handle, setDate, (uint)setDate.Length);
+            ReaderMethods.Code_SendCommand(handle, "CKDTGDT", 7);
+            ReaderMethods.Code_CloseDevice(handle);
+
+            Assert.Equal(2, replies.Count);
+            Assert.StartsWith("<Response Val=\"0\" Description=\"2024-03-03 14:05:", replies[1]);
+        }
+
+        [Fact]
         public void ResponsesOtherThanSuccessAndBrokenXmlAreTold()
         {
             string failure = "<Response Val=\"1\" Description=\"INVAL\" />";

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Security.Cryptography;
 using System.Text;
 using Bravilio.Mvvm.Domain;
@@ -23,6 +24,36 @@ namespace CortexTools3.Tests
             // 68^'1' = 'u', 'u'^'2' = 'G', 'G'^'3' = 't', 't'^'4' = '@'.
             Assert.Equal("CFLKXLKuG" + Sha1Hex("CFLKXLKuGt@") + "t@", DP82xUtility.EncryptSignLockCmd("1234", true));
             Assert.Equal("CFLKXUKuG" + Sha1Hex("CFLKXUKuGt@") + "t@", DP82xUtility.EncryptSignLockCmd("1234", false));
+        }
+
+        [Fact]
+        public void APinWhoseChainStartsWithZeroLocksAndOnlyItsOwnUnlockFrees()
+        {
+            // 68^'D' = 0: the command carries a 0 byte, so the reader must take its length from the call.
+            var replies = new List<string>();
+            var reader = new IntPtr(0x1A01);
+            ReaderMethods.Code_OpenDevice(reader, (handle, type, buffer, size) => { replies.Add(buffer); return 0; }, null);
+            void Send(string command) => ReaderMethods.Code_SendCommand(reader, command, (uint)command.Length);
+            bool Locked()
+            {
+                Send(DP82xUtility.CheckForLockCmd82X);
+                string reply = replies[^1];
+                return XmlUtil.ProcessDeviceResponses(ref reply);
+            }
+
+            Send(DP82xUtility.EncryptSignLockCmd("D123", true));
+            bool lockedByPin = Locked();
+            Send(DP82xUtility.EncryptSignLockCmd("D124", false));
+            bool lockedAfterOtherPin = Locked();
+            Send(DP82xUtility.EncryptSignLockCmd("D123", false));
+            bool lockedAfterOwnPin = Locked();
+            Send(DP82xUtility.LockCmd82X + new string('1', 193));
+            string tooLong = replies[^1];
+            bool lockedByTooLong = Locked();
+            ReaderMethods.Code_CloseDevice(reader);
+
+            Assert.Equal((true, true, false, false), (lockedByPin, lockedAfterOtherPin, lockedAfterOwnPin, lockedByTooLong));
+            Assert.Contains("INVAL", tooLong);
         }
     }
 }

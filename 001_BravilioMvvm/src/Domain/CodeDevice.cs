@@ -319,6 +319,9 @@ namespace Bravilio.Mvvm.Domain
 
         public string LastMessageBuffer { get; set; } = string.Empty;
 
+        /// <summary>
+        /// The reader's last reply to the commands sent; empty from each command until a reply comes.
+        /// </summary>
         public string LastSentBuffer { get; set; } = string.Empty;
 
         public string ApplicationFirmwareVersionAtServer { get; set; }
@@ -522,7 +525,7 @@ namespace Bravilio.Mvvm.Domain
                 return result;
             }
 
-            LastSentBuffer = cmd;
+            LastSentBuffer = string.Empty;
             return CodeUtil.Code_SendCommand(_deviceHandle, cmd, (uint)cmd.Length);
         }
 
@@ -740,6 +743,12 @@ namespace Bravilio.Mvvm.Domain
                 });
                 SetDeviceStatus(DeviceStatusOptions.SuccessfulFileUpload);
             }
+            catch (CodeDeviceException)
+            {
+                // A failed copy leaves the reader ready, without its progress bar.
+                SetDeviceStatus(DeviceStatusOptions.Ready);
+                throw;
+            }
             finally
             {
                 InUse = false;
@@ -775,6 +784,8 @@ namespace Bravilio.Mvvm.Domain
             {
                 LastMessageBuffer = buffer;
             }
+
+            LastSentBuffer = buffer;
 
             if (lockStatusPending && buffer.StartsWith("<Response"))
             {
@@ -886,6 +897,12 @@ namespace Bravilio.Mvvm.Domain
             RunningApp = RetrieveDeviceField8200(doc, "running", "RD");
             string port = DeviceType == CommunicationMode.SerialPort8200 ? RawDeviceName + ": " : string.Empty;
             DeviceName = port + ModelName + " ID: " + SerialNumber;
+
+            // A reader that answers takes commands; the Advanced view's date query tells whether it has a clock.
+            IsRTC = true;
+
+            // An empty name tells the bindings that every property changed: name, model, serial number, firmware.
+            RaisePropertyChanged(string.Empty);
             return true;
         }
 

@@ -42,6 +42,8 @@ namespace Bravilio.Mvvm.Domain
 
                 if (device.IsCR2700FIPS || device.IsBaseA271FIPS)
                 {
+                    // The FIPS reader opens the same handle again.
+                    device.CloseDevice();
                     device = new CodeDeviceFIPS(device);
                 }
 

@@ -98,6 +98,7 @@ namespace Bravilio.Mvvm.ViewModel
                 CodeDevice device = this.codeDeviceViewModel.CurrentDevice;
                 if (device == null)
                 {
+                    this.SetStatus(string.Empty);
                     return;
                 }
 

@@ -658,7 +658,7 @@ namespace ResourceLibrary.LocalResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to The PIN must be 4 to 16 characters long..
+        ///   Looks up a localized string similar to The PIN must be 4 to 8 characters long..
         /// </summary>
         public static string LockUnlockPinLengthInfo {
             get {
