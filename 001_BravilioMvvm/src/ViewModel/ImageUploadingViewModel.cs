@@ -106,26 +106,29 @@ public class ImageUploadingViewModel : ImageUploadViewModel
     public string CurrentOpenImgPath { get; set; } = string.Empty;
 
     /// <summary>
-    /// Sets the format of the next upload when its radio button is checked.
+    /// Gets whether the next upload is of this format; sets it when its radio button is checked.
     /// </summary>
     public bool ImageBMPIsChecked
     {
+        get => CurrentDevice?.UploadImgProperties.ImageFormatOutput == ImageFormat.Bmp;
         set => SelectFormat(value, ImageFormat.Bmp);
     }
 
     /// <summary>
-    /// Sets the format of the next upload when its radio button is checked.
+    /// Gets whether the next upload is of this format; sets it when its radio button is checked.
     /// </summary>
     public bool ImagePGMIsChecked
     {
+        get => CurrentDevice?.UploadImgProperties.ImageFormatOutput == ImageFormat.Pgm;
         set => SelectFormat(value, ImageFormat.Pgm);
     }
 
     /// <summary>
-    /// Sets the format of the next upload when its radio button is checked.
+    /// Gets whether the next upload is of this format; sets it when its radio button is checked.
     /// </summary>
     public bool ImageJPGIsChecked
     {
+        get => CurrentDevice?.UploadImgProperties.ImageFormatOutput == ImageFormat.Jpg;
         set => SelectFormat(value, ImageFormat.Jpg);
     }
 
