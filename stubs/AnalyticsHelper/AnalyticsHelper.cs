@@ -1,4 +1,4 @@
-// Stand-in for the analytics service client (AnalyticsHelper), which can't be had here.
+// Stand-in for the analytics service client (AnalyticsHelper), which is not available as a package.
 // It keeps the calls the program makes and sends nothing anywhere.
 using System;
 

@@ -1,6 +1,6 @@
 /*
- * Stand-in for CodeUtil2.dll, the barcode reader vendor's library, and for the readers behind it.
- * Neither can be had here. It exports only the Code_* functions the program calls, with the
+ * Stand-in for CodeUtil2.dll, the barcode reader vendor's library, and for the readers behind it;
+ * neither is available as a package. It exports only the Code_* functions the program calls, with the
  * signatures of its DllImport lines, and simulates plainly:
  *   - two readers: an HID reader (handle 1A01) and a reader in keyboard mode (handle 1A02);
  *   - the device list as <CodeDevices><device><type/><path/><devHandle/></device>...</CodeDevices>;
@@ -9,15 +9,16 @@
  *     with Val="1" Description="INVAL" for an empty command; the lock commands (CFLKXLK/CFLKXUK with a
  *     PIN part) lock and unlock, an unlock only with the PIN part of the lock, and the bare CFLKXLK
  *     query answers Val="0" when locked, Val="1" not; a lock command too long for a PIN is INVAL;
- *   - a clock per reader (the program's choice): CKDTPDT"yyyy-MM-dd HH:mm:ss" sets it, CKDTGDT answers
- *     <Response Val="0" Description="yyyy-MM-dd HH:mm:ss" /> with the time it holds now;
+ *   - a clock per reader (an assumption, see the README): CKDTPDT"yyyy-MM-dd HH:mm:ss" sets it,
+ *     CKDTGDT answers <Response Val="0" Description="yyyy-MM-dd HH:mm:ss" /> with the time it holds now;
  *   - file downloads that read the file and report progress up to 100;
- *   - an image on the command RDIMXUP<mode>,<compression>,<format> (the program's choice): a grey
- *     gradient of 64x48, 32x24 or 96x24 pixels for the modes 0, 1, 2, made here as a JPG, BMP or PGM,
+ *   - an image on the command RDIMXUP<mode>,<compression>,<format> (an assumption, see the README):
+ *     a grey gradient of 64x48, 32x24 or 96x24 pixels for the modes 0, 1, 2, made here as a JPG, BMP or PGM,
  *     sent through the image callback at 25, 50, 75 and 100 percent; its properties, <property> XML,
  *     stand in the JPEG or PGM comment and in the callback's header;
  *   - a keyboard-mode reader switching to HID, and an HID reader switching to keyboard mode on the
- *     command RDCMXKB1 (the program's choice), each announced through the hardware-change callback;
+ *     command RDCMXKB1 (an assumption, see the README), each announced through the hardware-change
+ *     callback;
  *   - one reader waiting in recovery mode (COM9) and a recovery that reports its progress;
  *   - the files on the HID reader: a file list as <FileList><File Name= Size= Time= Revision=/>...</FileList>
  *     (its system files too with the option "all"), a file copied from the reader (a call without a

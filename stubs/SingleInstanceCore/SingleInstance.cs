@@ -1,4 +1,4 @@
-// Stand-in for the single-instance library (SingleInstanceCore), which can't be had here.
+// Stand-in for the single-instance library (SingleInstanceCore), which is not available as a package.
 // A named mutex tells the first instance of the program from a second one.
 using System.Threading;
 

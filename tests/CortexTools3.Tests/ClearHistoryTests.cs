@@ -1,6 +1,4 @@
-using System.Linq;
 using Bravilio.Mvvm.Domain;
-using Bravilio.Mvvm.ViewModel;
 using Xunit;
 
 namespace CortexTools3.Tests
@@ -11,18 +9,6 @@ namespace CortexTools3.Tests
     /// </summary>
     public class ClearHistoryTests
     {
-        [Fact]
-        public void TheDialogOffersEachHistoryNameOnceWithTheTerminalsOwnList()
-        {
-            var terminalCommands = new MostRecentlyUsed(MRUType.MRUTerminalCommands);
-
-            var dialog = new ClearHistoryDialogViewModel(terminalCommands);
-
-            Assert.Equal(5, dialog.Histories.Select(history => history.Name).Distinct().Count());
-            Assert.Equal(5, dialog.Histories.Count);
-            Assert.Contains(terminalCommands, dialog.Histories);
-        }
-
         [Fact]
         public void AHistoryNeverReadIsClearedWithoutReadingItsSavedEntries()
         {

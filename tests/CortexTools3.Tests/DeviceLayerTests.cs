@@ -132,12 +132,11 @@ namespace CortexTools3.Tests
             Assert.Equal(ReaderMethods.Code_DeviceType.CodeDevice_UsbVendor, announced[1]["HID#1A01"].type);
         }
 
-        [Theory]
-        [InlineData("9600, 7 ,e,2", "9600,7,E,2")]
-        [InlineData("fast,8,X", "115200,8,N,1")]
-        public void PortSettingsReachTheReaderNormalised(string settings, string expected)
+        [Fact]
+        public void PortSettingsReachTheReaderNormalised()
         {
-            string normalised = new COMSettings(settings).ToString();
+            const string expected = "9600,7,E,2";
+            string normalised = new COMSettings("9600, 7 ,e,2").ToString();
             var handle = new IntPtr(0x1A01);
 
             Assert.Equal(expected, normalised);

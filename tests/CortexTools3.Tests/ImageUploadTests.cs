@@ -43,17 +43,6 @@ namespace CortexTools3.Tests
             Assert.Equal(image, File.ReadAllBytes(written));
         }
 
-        [Fact]
-        public void ATextPgmIsScaledToItsLargestValueAndKeepsEachComment()
-        {
-            var pgm = "P2\n# first\n3 1\n# second\n15\n0 5 15\n";
-
-            var pixelMap = new PixelMap(new MemoryStream(Encoding.ASCII.GetBytes(pgm)));
-
-            Assert.Equal(new byte[] { 0, 85, 255 }, pixelMap.Pixels);
-            Assert.Equal("# first\n# second", pixelMap.Comment);
-        }
-
         [Theory]
         [InlineData("BM not a grey map")]
         [InlineData("P5\n2 2\n255\n\x01")]

@@ -138,14 +138,13 @@ namespace Bravilio.Mvvm.Domain
         private const string LockStatusCheckCmd = "CFLKXLK";
 
         /// <summary>
-        /// Puts an HID reader into keyboard mode. No file gives this command; the reader stand-in
-        /// answers the same one.
+        /// Puts an HID reader into keyboard mode (an assumption, see the README's list).
         /// </summary>
         private const string KeyboardModeCmd = "RDCMXKB1";
 
         /// <summary>
         /// The request for an image, followed by mode, compression level and format:
-        /// "RDIMXUP0,50,JPG". No file gives this command; the reader stand-in answers the same one.
+        /// "RDIMXUP0,50,JPG" (an assumption, see the README's list).
         /// </summary>
         private const string ImageUploadCmd = "RDIMXUP";
 

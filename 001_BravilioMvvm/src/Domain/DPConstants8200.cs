@@ -4,16 +4,16 @@ using System.Linq;
 namespace Bravilio.Mvvm.Domain
 {
     /// <summary>
-    /// The base symbologies of an 82x reader, as bits of the symbology mask. No file gives their
-    /// names or bits, so it has no members.
+    /// The base symbologies of an 82x reader, as bits of the symbology mask. Their names and bits
+    /// are not part of the project, so it has no members (see the README).
     /// </summary>
     public enum SYMBOLOGY : uint
     {
     }
 
     /// <summary>
-    /// The extended symbologies of an 82x reader, as bits of the extended symbology mask. No file
-    /// gives their names or bits, so it has no members.
+    /// The extended symbologies of an 82x reader, as bits of the extended symbology mask. Their names
+    /// and bits are not part of the project, so it has no members (see the README).
     /// </summary>
     public enum SYMBOLOGYEX : uint
     {
@@ -115,7 +115,7 @@ namespace Bravilio.Mvvm.Domain
     {
         /// <summary>
         /// Special characters by name, with the two hex digits that stand for each in a rule
-        /// (\xNN or %NN). No file gives the entries, so it is empty.
+        /// (\xNN or %NN). Its entries are not part of the project, so it is empty (see the README).
         /// </summary>
         public static Dictionary<string, string> DicDPSpecialChars { get; } = new Dictionary<string, string>();
     }
@@ -126,7 +126,8 @@ namespace Bravilio.Mvvm.Domain
     public class DPConstants8200 : DPConstants
     {
         /// <summary>
-        /// The symbologies of an 82x reader by name. No file gives the entries, so it is empty.
+        /// The symbologies of an 82x reader by name. Its entries are not part of the project, so it is
+        /// empty (see the README).
         /// </summary>
         public static Dictionary<string, DP8200SymbologyProp> dicDP82xSymbologies { get; } = new Dictionary<string, DP8200SymbologyProp>();
     }

@@ -8,8 +8,8 @@ using System.Text;
 namespace Bravilio.Mvvm.Domain
 {
     /// <summary>
-    /// A grey image in the PGM format: "P5" (binary) or "P2" (text), then width, height and the
-    /// largest grey value, with comment lines starting with '#' between them.
+    /// A grey image in the binary PGM format: "P5", width, height and the largest grey value, with
+    /// comment lines starting with '#' between them, then one byte a sample.
     /// </summary>
     public class PixelMap
     {
@@ -20,8 +20,7 @@ namespace Bravilio.Mvvm.Domain
         public PixelMap(Stream stream)
         {
             var comment = new StringBuilder();
-            string magic = ReadToken(stream, comment);
-            if (magic != "P5" && magic != "P2")
+            if (ReadToken(stream, comment) != "P5")
             {
                 throw new InvalidDataException("The data is no PGM image.");
             }
@@ -33,7 +32,12 @@ namespace Bravilio.Mvvm.Domain
             Pixels = new byte[Width * Height];
             for (int i = 0; i < Pixels.Length; i++)
             {
-                int value = magic == "P2" ? int.Parse(ReadToken(stream, comment)) : ReadSample(stream, maxValue);
+                int value = stream.ReadByte();
+                if (value == -1)
+                {
+                    throw new InvalidDataException("The PGM image ends too soon.");
+                }
+
                 Pixels[i] = (byte)(value * 255 / maxValue);
             }
         }
@@ -114,22 +118,6 @@ namespace Bravilio.Mvvm.Domain
             }
 
             return token.ToString();
-        }
-
-        /// <summary>
-        /// A binary sample is one byte, or two (most significant first) when the largest value is
-        /// above 255.
-        /// </summary>
-        private static int ReadSample(Stream stream, int maxValue)
-        {
-            int high = stream.ReadByte();
-            int value = maxValue > 255 ? (high << 8) | stream.ReadByte() : high;
-            if (high == -1 || value < 0)
-            {
-                throw new InvalidDataException("The PGM image ends too soon.");
-            }
-
-            return value;
         }
     }
 }

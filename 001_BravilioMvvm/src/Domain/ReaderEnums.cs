@@ -99,8 +99,8 @@ namespace Bravilio.Mvvm.Domain
             /// </summary>
             Num_CodeDataTypes = 5,
             /// <summary>
-            /// Data that the client parses itself; numbered after the count, as the library's
-            /// headers are not at hand.
+            /// Data that the client parses itself; numbered after the count (an assumption, see the
+            /// README's list).
             /// </summary>
             CodeData_ClientParse = 6,
         }
@@ -186,8 +186,8 @@ namespace Bravilio.Mvvm.Domain
             Code_FileComplete = 5,
             Code_FileUploading = 6,
             /// <summary>
-            /// Recovery (DFU) statuses. Their numbers follow the others, as the library's headers
-            /// are not at hand; the stand-in in stubs/CodeUtil2 uses the same ones.
+            /// Recovery (DFU) statuses, numbered after the others (an assumption, see the README's
+            /// list); the reader library's stand-in uses the same ones.
             /// </summary>
             NONE = 7,
             FLASH_INITIALIZED = 8,

@@ -12,7 +12,6 @@ namespace Bravilio.Mvvm.Domain
     {
         private readonly string header;
         private readonly string message;
-        private IDLGService dlgService;
 
         public WpfDialogService()
         {
@@ -42,9 +41,11 @@ namespace Bravilio.Mvvm.Domain
 
         public string Title { get; set; }
 
+        /// <summary>
+        /// Takes the dialog service of the view models; the message boxes shown here need none.
+        /// </summary>
         public void AssignDLGService(IDLGService dlgService)
         {
-            this.dlgService = dlgService;
         }
 
         /// <summary>

@@ -58,7 +58,6 @@ namespace Bravilio.Mvvm.ViewModel
         private const string ViewsValueName = "ViewsVisible";
 
         private readonly Dictionary<MenuRestoreStngs, bool> checkedItems = new Dictionary<MenuRestoreStngs, bool>();
-        private readonly Dictionary<ToolMenuItem.MenuAction, bool> enabledItems = new Dictionary<ToolMenuItem.MenuAction, bool>();
         private Views viewsVisible = Views.ViewReader;
 
         /// <summary>
@@ -117,11 +116,11 @@ namespace Bravilio.Mvvm.ViewModel
         }
 
         /// <summary>
-        /// Enables or disables a menu entry; an entry never set is enabled.
+        /// Enables or disables a menu entry. The tool menu shows no entry that can be disabled, so it
+        /// changes nothing.
         /// </summary>
         public void EnableDisableMenuItem(ToolMenuItem.MenuAction menuAction, bool enable)
         {
-            this.enabledItems[menuAction] = enable;
         }
 
         /// <summary>
