@@ -134,6 +134,7 @@ namespace Bravilio.Mvvm.Configuration
                                     {
                                         var newValue = (Int32.Parse(additnlSettings[address], NumberStyles.HexNumber) + Int32.Parse(value, NumberStyles.HexNumber));
                                         value = newValue.ToString("X");
+                                        additnlSettings[address] = value;
                                     }
                                     else
                                     {
