@@ -302,7 +302,7 @@ namespace Bravilio.Mvvm.Device
 
             // This switch, not the flags above, decides the format name passed to ImageFormatFile.
             // GIF has no case here and keeps the earlier name.
-            ImageFormat fileFormatToProcess = this._lastImageFormat.ImageCurrentFormat;
+            ImageFormat fileFormatToProcess = fileFormatSelected;
             switch (fileFormatToProcess)
             {
                 case ImageFormat.Jpg:
