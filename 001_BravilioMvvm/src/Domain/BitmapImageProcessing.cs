@@ -65,7 +65,7 @@ public class BitmapImageProcessing
 				Byte[] byt = new Byte[1];
 				byt[0] = (Byte)hex;
 				// Decodes one byte at a time, so multi-byte sequences are not joined.
-				sb += Encoding.UTF7.GetString(byt);
+				sb += (char)byt[0];
 
 				i += 3;
 			}
