@@ -153,9 +153,9 @@ namespace Bravilio.Mvvm.Domain
                         int fmtStgIndex = input.Substring(i).IndexOf(DP82xUtility.KBStrFormatStart);
                         int endIndex = input.Substring(i).IndexOf(DP82xUtility.KBStrFormatEnd) + DP82xUtility.KBStrFormatEnd.Length;
                         int stgLen = endIndex - fmtStgIndex;
-                        charStr = input.Substring(fmtStgIndex, stgLen);
+                        charStr = input.Substring(i + fmtStgIndex, stgLen);
                         substrAdded = true;
-                        substrLength = endIndex - i;
+                        substrLength = endIndex - 1;
                     }
 
                     // j is counted but never read.
