@@ -300,12 +300,13 @@ namespace Bravilio.Mvvm.Domain
         }
 
         /// <summary>
-        /// Properties is static and never cleared here, so each call appends another copy of every
-        /// dependency.
+        /// Properties is static and is cleared at the start of each call before the dependencies
+        /// are added.
         /// </summary>
         public static List<DependentProperty> GetSettingsFromReaderViaViewModel(IViewModelNotifier viewModel, CurrentDeviceSingleton token)
         {
             ConfigurationManager configManager = ConfigurationManager.GetManager();
+            Properties.Clear();
             var configDependencyItems = configManager.GetConfigDependencyItems;
             foreach (DependencyItems dp in configDependencyItems)
             {
