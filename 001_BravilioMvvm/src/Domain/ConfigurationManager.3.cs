@@ -118,7 +118,7 @@ namespace Bravilio.Mvvm.Domain
 			List<ConfigPSListItem> psListItems = (currentViewSelectedItem.Items.Cast<ConfigPSListItem>()).Where(i => i.PSFontWeight != "Bold" && (i.IsPrefix == true || i.IsPrefix == false)).ToList();
 			// When the first item is the output text format entry, only the prefix and suffix are
 			// cleared and the output tracks are left alone.
-			if (currentViewSelectedItem.Items[0] == configOutputTextFormat)
+			if (currentViewSelectedItem.Items.Count > 0 && currentViewSelectedItem.Items[0] == configOutputTextFormat)
 			{
 				if (psListItems.Count > 0 && MessageBoxResult.Yes == MessageBox.Show(MainWindowRes.PSClearListItems, ResourceLibrary.Brand.Properties.Resources.WindowTitle, MessageBoxButton.YesNo, MessageBoxImage.Question))
 				{
