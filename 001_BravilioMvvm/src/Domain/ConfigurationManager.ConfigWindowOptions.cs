@@ -1018,22 +1018,22 @@ namespace Bravilio.Mvvm.Domain
                                 //if SpecialLengths comes after Symbols...
                                 if (PSStartWith.Equals(this.ConfigPSDiffTabStrings[1]))
                                 {
-                                    newItemList.Add(newItem);
+                                    sourceCollection.Add(newItem);
                                 }
                                 else
                                 {
-                                    newItemList.Insert(0, newItem);
+                                    sourceCollection.Insert(0, newItem);
                                 }
                             }
                             else
                             {
-                                newItemList.Insert(0, newItem);
+                                sourceCollection.Insert(0, newItem);
                             }
 
                         }
                         else
                         {
-                            newItemList.Insert(0, newItem);
+                            sourceCollection.Insert(0, newItem);
                         }
                     }
 
