@@ -720,8 +720,8 @@ namespace Bravilio.Mvvm.Domain {
                             if(string.IsNullOrEmpty(key)) {
                                 key = prefixSuffix;
                             }
-                            // An unknown key adds nothing and leaves the string unchanged, so the
-                            // next pass sees the same input again.
+                            // An unknown key adds nothing and is skipped, so parsing moves on to
+                            // the next key.
                             nextKey = DLUtility.GetKey(_dicConfigPS, key);
                             if(!string.IsNullOrEmpty(nextKey)) {
                                 ConfigAddPSToOutputLstBox(AddConfigPSItem(nextKey), isPrefix);
@@ -734,6 +734,8 @@ namespace Bravilio.Mvvm.Domain {
                                 } else {
                                     prefixSuffix = prefixSuffix.Substring(key.Length);
                                 }
+                            } else {
+                                prefixSuffix = prefixSuffix.Substring(posSymbol > 0 ? posSymbol + loopSymbol.Length : key.Length);
                             }
                         }//else possible char items.
                         else if(prefixSuffix.StartsWith("%")) {
@@ -747,6 +749,8 @@ namespace Bravilio.Mvvm.Domain {
 
                                 if(!string.IsNullOrEmpty(nextKey)) {
                                     ConfigAddPSToOutputLstBox(AddConfigPSItem(nextKey), isPrefix);
+                                    prefixSuffix = prefixSuffix.Substring(3);
+                                } else {
                                     prefixSuffix = prefixSuffix.Substring(3);
                                 }
 
