@@ -590,11 +590,11 @@ namespace Bravilio.Mvvm.Domain
 							if (attribute.Name.CompareTo(ConfigSettingsValueType.defaultValue.ToString()) == 0)
 							{
 								// When reader defaults replace the XML defaults, the default value
-								// for this hex address comes from the reader. Parsing needs the
-								// key to be hex text, so a mnemonic that is not hex throws.
-								if (!IsXMLCurrentDefault && _regReaderDefaults.ContainsKey(int.Parse(text, NumberStyles.HexNumber)))
+								// for this hex address comes from the reader. A key that is not
+								// hex text keeps the XML value.
+								if (!IsXMLCurrentDefault && int.TryParse(text, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out int defRegAddr) && _regReaderDefaults.ContainsKey(defRegAddr))
 								{
-									list3.Add(new SettingValue(ConfigSettingsValueType.value.ToString(), _regReaderDefaults[int.Parse(text, NumberStyles.HexNumber)]));
+									list3.Add(new SettingValue(ConfigSettingsValueType.value.ToString(), _regReaderDefaults[defRegAddr]));
 								}
 								else
 								{
@@ -603,9 +603,9 @@ namespace Bravilio.Mvvm.Domain
 							}
 							else
 							{
-								if (attribute.Name.CompareTo(ConfigSettingsValueType.bitValue.ToString()) == 0 && !IsXMLCurrentDefault && _regReaderDefaults.ContainsKey(int.Parse(text, NumberStyles.HexNumber)))
+								if (attribute.Name.CompareTo(ConfigSettingsValueType.bitValue.ToString()) == 0 && !IsXMLCurrentDefault && int.TryParse(text, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out int bitRegAddr) && _regReaderDefaults.ContainsKey(bitRegAddr))
 								{
-									attribute.Value = _regReaderDefaults[int.Parse(text, NumberStyles.HexNumber)];
+									attribute.Value = _regReaderDefaults[bitRegAddr];
 								}
 								list3.Add(new SettingValue(attribute.Name, attribute.Value));
 							}
