@@ -43,6 +43,20 @@ namespace CortexTools3.Tests
             Assert.Equal(image, File.ReadAllBytes(written));
         }
 
+        [Fact]
+        public void AnImageSavedBesideTakenNamesTakesTheFirstFreeNumber()
+        {
+            // The folder and the file name are joined with a backslash, as on Windows.
+            string folder = Directory.CreateTempSubdirectory().FullName;
+            File.WriteAllBytes(folder + "\\a.jpg", new byte[] { 1 });
+            File.WriteAllBytes(folder + "\\a.jpg1Jpg", new byte[] { 2 });
+
+            string written = new ImageFormatFile().SaveAllToFile(new byte[] { 3 }, ImageFormat.Jpg, folder, "a");
+
+            Assert.Equal(folder + "\\a.jpg0Jpg", written);
+            Assert.Equal(new byte[] { 2 }, File.ReadAllBytes(folder + "\\a.jpg1Jpg"));
+        }
+
         [Theory]
         [InlineData("BM not a grey map")]
         [InlineData("P5\n2 2\n255\n\x01")]

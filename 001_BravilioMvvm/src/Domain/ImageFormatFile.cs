@@ -147,7 +147,7 @@ namespace Bravilio.Mvvm.Domain
             temporaryFileName = ImageFormatFile.pathFolderApplicationData.ToLowerInvariant() + "\\temp." + newFormat.ToLowerInvariant();
 
             // set the image data - set as default file format
-            currentBuffer = new byte[defaultSizeLength];
+            currentBuffer = new byte[0];
         }
 
         /// <summary>
@@ -387,18 +387,17 @@ namespace Bravilio.Mvvm.Domain
             #endregion condition B status true only
 
             #region condition C status true only
-            else if (File.Exists(createdFilePath) == true)
+            else if (!String.IsNullOrEmpty(createdFilePath))
             {
                 // do it the old way +, or default direction
                 // default action is to append to this file?
-                this.temporaryFileName = createdFilePath;
+                this.temporaryFileName = WritingByteArrayToFile(currentBuffer, createdFilePath);
             }
             #endregion condition C status true only
 
             #endregion conditions split
             // The buffer is cleared on every path, so the next call starts an empty accumulation.
-            // This includes condition C and the case where no file exists, neither of which writes
-            // anything.
+            // This includes the case where no file path is given, which writes nothing.
             currentBuffer = new byte[0];
             return temporaryFileName;
         }
@@ -461,16 +460,16 @@ namespace Bravilio.Mvvm.Domain
             string saveLocation, // if empty, the application data folder is used
             string fileName) // filename of the file
         {
-            // The application data branch starts numbering at 1. The post-increment means the
-            // returned number is one past the last number probed: if "a1" exists and "a2" does
-            // not, the loop ends with num at 3.
+            // The application data branch starts numbering at 1 and returns the first number
+            // probed that names no existing file: if "a1" exists and "a2" does not, num ends at 2.
             int num = 1;
             string maxPath = saveLocation + "\\" + fileName;
 
             if (String.Empty.Equals(saveLocation)) // no folder coming in - use the application data folder
             {
-                while (File.Exists(ImageFormatFile.pathFolderApplicationData.ToLowerInvariant() + "\\" + fileName + num++.ToString() + fileExt))
-                { //do nothing
+                while (File.Exists(ImageFormatFile.pathFolderApplicationData.ToLowerInvariant() + "\\" + fileName + num.ToString() + fileExt))
+                {
+                    num++;
                 }
                 return ImageFormatFile.pathFolderApplicationData.ToLowerInvariant() + "\\" + fileName + num.ToString() + fileExt;
             }
@@ -479,11 +478,13 @@ namespace Bravilio.Mvvm.Domain
                 // The explicit folder branch tries the unnumbered name first, then numbered names
                 // starting from 0.
                 num = 0;
+                Directory.CreateDirectory(saveLocation);
                 if (File.Exists(maxPath) == false)
                     return maxPath;
 
-                while (File.Exists(saveLocation + "\\" + fileName + num++.ToString() + fileExt))
+                while (File.Exists(saveLocation + "\\" + fileName + num.ToString() + fileExt))
                 {
+                    num++;
                     // Each probe that finds an existing file re-creates the folder.
                     // CreateDirectory does nothing if the folder already exists and returns its
                     // info.
@@ -492,8 +493,7 @@ namespace Bravilio.Mvvm.Domain
                     break;
                 }
 
-                // Because of the post-increment, this number is also one past the last number
-                // probed.
+                // This number is the first one probed that names no existing file.
                 return saveLocation + "\\" + fileName + num.ToString() + fileExt;
             }
         }
