@@ -36,7 +36,7 @@ namespace Bravilio.Mvvm.Domain
         public ModelFileBrowsingOperation(IDevice device, Window referenceForTask)
         {
             // A null device puts a placeholder reader into the shared SubContext. defDevice is
-            // never assigned here, so Device returns null in both branches.
+            // assigned only from a non-null device, so Device returns null when none is passed.
             if (device == null)
             {
                 SubContext = new ReaderDevice(DeviceType.Reader, "0000000001");
@@ -44,6 +44,7 @@ namespace Bravilio.Mvvm.Domain
             else
             {
                 olderDevice = device;
+                defDevice = device;
             }
             referenceForTaskDialog = referenceForTask;
             AppStateLabel = "Ready";
