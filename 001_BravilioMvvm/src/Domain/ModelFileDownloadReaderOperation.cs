@@ -375,6 +375,7 @@ public class ModelFileDownloadReaderOperation : BasicModel, IModel
 
                 // Stored on this instance in errorMsg.
                 errorMsg = errMsgNoFileCreated + timerTag;
+                ErrorMessage = errorMsg;
                 if (referenceForTaskDialog != null)
                 {
                     // Runs OnFailedOperation on the window's UI thread; the worker thread waits
