@@ -87,19 +87,15 @@ public class ModelStateDictionary : Dictionary<string, ActionDescriptor>
         }
         else
         {
-            stateOptions.Add(item.Key);
-            Keys.Add(item.Key);
-            // Values is the static ModelStateToken.ActionOptions list, so this also changes what
-            // every ModelStateToken enumerates.
-            Values.Add(item.Value);
+            Add(item.Key, item.Value);
         }
     }
 
     /// <inheritdoc cref="Clear"/>
     public new void Clear ()
     {
-        // Empties the shared name list for all instances; entries in the base dictionary stay.
-        stateOptions.Clear();
+        // Empties the entries stored in this instance; the shared name list stays.
+        base.Clear();
     }
 
     /// <inheritdoc cref="Contains(KeyValuePair{string, ActionDescriptor})"/>
@@ -166,7 +162,7 @@ public class ModelStateDictionary : Dictionary<string, ActionDescriptor>
     /// <inheritdoc cref="IEnumerable.GetEnumerator()"/>
     public new IEnumerator GetEnumerator()
     {
-        // Enumerates ActionDescriptor values, not key-value pairs, and the sequence never ends.
-        return new ModelStateToken().GetEnumerator();
+        // Enumerates the key-value pairs stored in this instance.
+        return base.GetEnumerator();
     }
 }
