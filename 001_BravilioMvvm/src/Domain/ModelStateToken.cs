@@ -47,7 +47,7 @@ public class ModelStateToken : System.Collections.IEnumerator, System.Collection
     /// </summary>
     bool System.Collections.IEnumerator.MoveNext()
     {
-        // The index is static, so all instances share one position.
+        // Each instance keeps its own position.
         currentListIndex++;
         if (currentListIndex == (actionOptions.Count))
         {
@@ -99,7 +99,7 @@ public class ModelStateToken : System.Collections.IEnumerator, System.Collection
     ActionDescriptor current = ActionDescriptor.Configuration;
 
     string currentAction = string.Empty;
-    static int currentListIndex = 1;
+    int currentListIndex = 1;
 
     /// <summary>
     /// Initializes a new instance of the <see cref="ModelStateToken"/> class.
