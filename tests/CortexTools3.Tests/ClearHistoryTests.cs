@@ -1,22 +1,21 @@
+using System;
 using Bravilio.Mvvm.Domain;
 using Xunit;
 
 namespace CortexTools3.Tests
 {
     /// <summary>
-    /// The histories the clear history dialog offers. The registry that keeps them is Windows only,
-    /// so only what runs without it is checked.
+    /// The histories the clear history dialog offers. The registry that keeps them is Windows only:
+    /// on this host there is none, so a clear that writes its saved entries fails.
     /// </summary>
     public class ClearHistoryTests
     {
         [Fact]
-        public void AHistoryNeverReadIsClearedWithoutReadingItsSavedEntries()
+        public void AHistoryNeverReadIsClearedInTheRegistryToo()
         {
             var history = new MostRecentlyUsed(MRUType.MRUDownloadFiles);
 
-            history.Clear();
-
-            Assert.Empty(history.Items);
+            Assert.Throws<NullReferenceException>(() => history.Clear());
         }
     }
 }

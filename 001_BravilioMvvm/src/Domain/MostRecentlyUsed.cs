@@ -151,11 +151,11 @@ public class MostRecentlyUsed : INotifyPropertyChanged
     /// </summary>
     public void Clear()
     {
-        // If the list was never loaded, only an empty list is set. The registry keeps its entries,
-        // and Items will not read them afterwards.
+        // If the list was never loaded, an empty list is set and saved over the registry entries.
         if (_items == null)
         {
             _items = new ObservableCollection<string>();
+            Save();
             return;
         }
 

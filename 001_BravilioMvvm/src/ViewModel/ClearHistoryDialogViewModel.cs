@@ -44,8 +44,6 @@ namespace Bravilio.Mvvm.ViewModel
 
             foreach (MostRecentlyUsed history in cleared)
             {
-                // A history is read before it is cleared, so that its saved entries are removed.
-                _ = history.Items;
                 history.Clear();
             }
         }
