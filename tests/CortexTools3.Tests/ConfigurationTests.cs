@@ -41,5 +41,14 @@ namespace CortexTools3.Tests
             Assert.True(symbologies.AllSymbologies);
             Assert.Equal(@"\x2B\x5F\x61\x49\x60\x2B\x5F\x61\x49\x60", symbologies.Symbologies82XStr);
         }
+
+        [Fact]
+        public void ARuleKeepsItsSymbologiesWhenAnotherRuleIsMade()
+        {
+            var all = new Symbology82X(uint.MaxValue, uint.MaxValue);
+            _ = new Symbology82X(0, 0);
+
+            Assert.Same(DPConstants8200.dicDP82xSymbologies, all.Symbologies82XDictionary);
+        }
     }
 }

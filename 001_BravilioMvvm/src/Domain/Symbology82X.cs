@@ -22,7 +22,7 @@ public class Symbology82X : NotifyPropertyChanged, ICloneable
      * _symbologies82XDict is a Dictionary of objects of class DP8200SymbologyProp which enumerates
      * the possible barcode symbologies for the AnydataEdge 82X reader.
      */
-    protected static Dictionary<string, DP8200SymbologyProp> _symbologies82XDictionary;
+    protected Dictionary<string, DP8200SymbologyProp> _symbologies82XDictionary;
     /// <summary>
     /// This text is rebuilt on every assignment to Symbologies82XDictionary and is never set
     /// directly.
@@ -66,8 +66,7 @@ public class Symbology82X : NotifyPropertyChanged, ICloneable
     public bool AllSymbologies { get; set; }
 
     /// <summary>
-    /// The backing field is static, so every instance returns the dictionary last assigned by any
-    /// instance. SymbologyValue and SymbologyExValue stay per instance.
+    /// The backing field is per instance, as are SymbologyValue and SymbologyExValue.
     /// </summary>
     public Dictionary<string, DP8200SymbologyProp> Symbologies82XDictionary
     {
