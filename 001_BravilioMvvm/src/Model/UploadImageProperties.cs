@@ -433,6 +433,7 @@ public class UploadImageProperties : ViewModel.ViewModelBase<UploadImageProperti
 
                     memStream = new MemoryStream();
                     pgmImage.GreyMap.Save(memStream, System.Drawing.Imaging.ImageFormat.Bmp);
+                    memStream.Position = 0;
 
                     if (_imageLength == 0)
                     {
@@ -503,6 +504,7 @@ public class UploadImageProperties : ViewModel.ViewModelBase<UploadImageProperti
         bool clearTree = ImagePropertiesTree.Count > 0;
 
         ImagePropertiesTree.Clear();
+        ParsedImageProperties.Clear();
         bool hasimagebytes = false;
 
         string kbsize = $"{_imageLength:n2}";
@@ -585,7 +587,7 @@ public class UploadImageProperties : ViewModel.ViewModelBase<UploadImageProperti
             }
             else
             {
-                internalItems.Add(childNode.FirstChild.Value.ToString());
+                internalItems.Add(childNode.FirstChild?.Value ?? childNode.InnerText);
             }
 
             string properName = _properNames.ContainsKey(childNode.Name.ToLowerInvariant())
