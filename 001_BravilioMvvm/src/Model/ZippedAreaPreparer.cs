@@ -28,7 +28,10 @@ namespace Bravilio.Mvvm.Model
                 {                    
                     foreach (string file in Directory.EnumerateFiles(targetPath))
                     {                        
-                        File.Delete(file);
+                        if (!string.Equals(Path.GetFullPath(file), Path.GetFullPath(zipFileLocation), StringComparison.OrdinalIgnoreCase))
+                        {
+                            File.Delete(file);
+                        }
                     }
                 }
          
@@ -105,8 +108,11 @@ namespace Bravilio.Mvvm.Model
                 {
                     return false;
                 }
-                // if there's any file in updates folder, delete them
-                DeleteFolderAndFilesFound(localUpdatesPath);
+                // if there's any file in updates folder, delete them, unless the zip itself lies there
+                if (localUpdatesPath != containingFolder)
+                {
+                    DeleteFolderAndFilesFound(localUpdatesPath);
+                }
 
                 //create the updates folder if it doesn't already exists
                 Directory.CreateDirectory(localUpdatesPath);
