@@ -174,6 +174,7 @@ namespace Bravilio.Mvvm.Render
         {
             indentationLevel = 0;
             previousfile = 1;
+            resources = new Hashtable();
         }
 
         /// <summary>
