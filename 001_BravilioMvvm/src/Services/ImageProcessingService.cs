@@ -339,11 +339,12 @@ namespace Bravilio.Mvvm.Services
             _initialArgs = new CodeDevice.DeviceDataArgs(_currentDevice._deviceHandle, CodeDevice.CodeUtil.Code_DataType.CodeData_Packet, $"image processing service progress {progress}%", (uint)0);
             imageUploader.CreateNewTerminalDataParagraph(_initialArgs.buffer);
 
-            // The singleton moves to this device and gets one more completion subscription. After
-            // the assignment the check is false, so this adds one subscription per switch.
+            // The singleton moves to this device and keeps a single completion subscription. After
+            // the assignment the check is false, so this runs once per switch.
             if (CurrentDeviceSingleton.Single != _currentDevice)
             {
                 CurrentDeviceSingleton.Single = _currentDevice;
+                CurrentDeviceSingleton.Single.ImageUploadCompleted -= new ImageCompleted8200Delegate(ImageUploadCompleted);
                 CurrentDeviceSingleton.Single.ImageUploadCompleted += new ImageCompleted8200Delegate(ImageUploadCompleted);
             }
         }
@@ -403,6 +404,7 @@ namespace Bravilio.Mvvm.Services
             // to save.
             observableImageFormat.LastImage = new byte[imageDataLength];
             Marshal.Copy(imageData, observableImageFormat.LastImage, 0, (int)imageDataLength);
+            observableImageFormat.FileUploadCompletedStatusAlsoDone = false;
 
             // This is a hack.,,,,
             // We had a problem with the upload status not being triggered.  Since this is a final completion callback,
@@ -468,7 +470,7 @@ namespace Bravilio.Mvvm.Services
             try
             {
                 // Once the flag is true this branch is skipped. In this class it is set to false
-                // only inside WriteToTemporaryImageFormatFile, which this branch calls.
+                // when a new image arrives and inside WriteToTemporaryImageFormatFile.
                 bool UploadStatusNotFinal = !observableImageFormat.FileUploadCompletedStatusAlsoDone;
 
                 if (imageByteData != null && imageByteData.Length > 0 && UploadStatusNotFinal)
