@@ -524,7 +524,7 @@ namespace Bravilio.Mvvm.Domain
                                 }
                                 if (sliderConfigVal != null)
                                 {
-                                    if (_configSliderDecNMultiplier[key].DecimalValue)
+                                    if (!_configSliderDecNMultiplier[key].DecimalValue)
                                         sliderConfigVal = ((int.Parse(sliderConfigVal)) / _configSliderDecNMultiplier[key].ValueMultiplier).ToString();
                                     else
                                         sliderConfigVal = ((int.Parse(sliderConfigVal, System.Globalization.NumberStyles.HexNumber)) / _configSliderDecNMultiplier[key].ValueMultiplier).ToString();

@@ -926,7 +926,14 @@ namespace Bravilio.Mvvm.ViewModel
       }
       catch (Exception ex)
       {
-        dialogService.Show(ex.Message);
+        if (dialogService != null)
+        {
+          dialogService.Show(ex.Message);
+        }
+        else
+        {
+          wpfDialogService.Show(ex.Message, Resources.WindowTitle, MessageBoxButton.OK, MessageBoxImage.Error, MessageBoxResult.OK);
+        }
       }
     }
 
@@ -3391,10 +3398,11 @@ namespace Bravilio.Mvvm.ViewModel
                 }
                 else
                 {
-                  // Slider values stored in hex are parsed as hex. Note that this path does not
-                  // apply the value multiplier, unlike ConfigUpdateUI8200.
+                  // Slider values stored in hex are parsed as hex.
                   readerValueDec = int.Parse(readerValue, System.Globalization.NumberStyles.HexNumber);
                 }
+
+                readerValueDec = readerValueDec / _configSliderDecNMultiplier[key].ValueMultiplier;
 
                 if (!_configReaderCurrentControls.ContainsKey(key))
                 {
@@ -3566,7 +3574,7 @@ namespace Bravilio.Mvvm.ViewModel
 
               if (readerValue != null)
               {
-                if (_configSliderDecNMultiplier[key].DecimalValue)
+                if (!_configSliderDecNMultiplier[key].DecimalValue)
                 {
                   // Reader values are divided by the multiplier to get slider units. For example,
                   // a multiplier of 10 and a reader value of 50 gives 5. Hex values are parsed as
@@ -3838,7 +3846,7 @@ namespace Bravilio.Mvvm.ViewModel
           }
           else if (ps.Equals(" "))
           {
-            tempItem = AddConfigPSItem(GetPSDicKey("Space", PSCategory.Symbols));
+            tempItem = AddConfigPSItem(DicPrefixSuffix.Keys.First(k => k.PScategory == PSCategory.Symbols && k.DisplayString == "Space"));
           }
           else 
           {
