@@ -199,6 +199,7 @@ namespace Bravilio.Mvvm.ViewModel
             // "COM" prefix and adding it back yields one entry per port, e.g. "COM3COM7" gives
             // COM3 and COM7. An empty buffer gives no devices.
             string[] splitSpace = DFUPortName.ToString().Split(new String[] { "COM" }, StringSplitOptions.RemoveEmptyEntries);
+            SelectedDFUDevice = null;
             DFUDevices.Clear();
             foreach (var portName in splitSpace)
             {
@@ -213,6 +214,8 @@ namespace Bravilio.Mvvm.ViewModel
             // run, so files from an earlier package never reach the native routine.
             string cortexTempDirectory = Path.GetTempPath() + @"CortexTools3\BSRecovery\";
             List<string> ExtractedFiles = new List<string>();
+            try
+            {
             if (System.IO.Directory.Exists(cortexTempDirectory))
             {
                 DirectoryInfo di = new DirectoryInfo(cortexTempDirectory);
@@ -253,11 +256,19 @@ namespace Bravilio.Mvvm.ViewModel
                 }
                 );
             // A recovered device leaves recovery mode, so the port list is rebuilt; this clears
-            // the collection and resets the selection only if it becomes null elsewhere.
+            // the collection and the selection moves to the first listed device.
             LoadDFUDevices();
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message);
+            }
+            finally
+            {
             // Clears the busy flag after the list is rebuilt, since every progress callback during
             // the run sets it to true.
             OnDownloadStatusHandler(this, false);
+            }
         }
 
         private void OnDownloadStatusHandler(object sender, Boolean DownloadStatus)
