@@ -486,15 +486,21 @@ public class ImageUploadViewModel : ViewModelBase<ImageUploadViewModel>
 
             imageViewerProcess.Start ();
 
-            ImageViewerProcesses.Add ( imageViewerProcess );
+            lock (ImageViewerProcesses)
+                {
+                ImageViewerProcesses.Add ( imageViewerProcess );
+                }
             }
         }
 
     private void Process_Exited(object? sender, EventArgs e)
         {
-        if (ImageViewerProcesses.Contains ( sender as Process ))
+        lock (ImageViewerProcesses)
             {
-            ImageViewerProcesses.Remove ( sender as Process );
+            if (ImageViewerProcesses.Contains ( sender as Process ))
+                {
+                ImageViewerProcesses.Remove ( sender as Process );
+                }
             }
         }
 
@@ -505,14 +511,26 @@ public class ImageUploadViewModel : ViewModelBase<ImageUploadViewModel>
     /// </summary>
     public void CloseImageViewer()
         {
-        foreach (var process in this.ImageViewerProcesses)
+        lock (ImageViewerProcesses)
             {
-            process.Kill();
+        foreach (var process in this.ImageViewerProcesses.ToList())
+            {
+            try
+                {
+                if (!process.HasExited)
+                    {
+                    process.Kill();
+                    }
+                }
+            catch (InvalidOperationException)
+                {
+                }
             }
         // Removing from the end keeps the remaining indices valid while the list shrinks.
         for(int i = ImageViewerProcesses.Count -1;i >=0 ;i--)
             {
             ImageViewerProcesses.RemoveAt ( i );
+            }
             }
         }
     bool CanClearExecuteCommand ()
@@ -564,9 +582,13 @@ public class ImageUploadViewModel : ViewModelBase<ImageUploadViewModel>
             var imageToSave = lastImageFile;
             var fileNameOriginal = GetLastValidReaderImageFile ();
             // The shared path is emptied before the dialog runs. DisplaySaveFileDialog sets it
-            // again only after a successful copy.
+            // after a successful copy; otherwise the previous path is restored.
             lastImageFile = String.Empty;
             DisplaySaveFileDialog ( imageToSave , fileNameOriginal );
+            if (lastImageFile == String.Empty)
+                {
+                lastImageFile = imageToSave;
+                }
             }
         else ///we did not find a valid last image file, use the image file of the current device.
             {
