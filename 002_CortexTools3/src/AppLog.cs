@@ -41,9 +41,9 @@ namespace CortexTools3
                 {
                     using (StreamWriter swLog = new StreamWriter(strLogFile, true))
                     {
-                        swLog.WriteLineAsync(timeNow);
-                        swLog.WriteLineAsync(strLogText);
-                        swLog.WriteLineAsync();
+                        swLog.WriteLine(timeNow);
+                        swLog.WriteLine(strLogText);
+                        swLog.WriteLine();
 
                     }
                 }
