@@ -407,6 +407,7 @@ namespace CortexTools3
                 {
                     // The resource text names CortexTools2. For the other two applications that
                     // name is swapped for the detected one.
+                    description = ResourceLibrary.LocalResources.MainWindowRes.KeyboardServiceWarning;
                     if (conflictingApplications[index] == "Cortex_Manufacturing")
                     {
                         description = description.Replace("CortexTools2", "Cortex Manufacturing Software");
