@@ -751,6 +751,11 @@ namespace CortexTools3
         private void CommandBinding_Executed_Close(object sender, ExecutedRoutedEventArgs e)
         {
             e.Handled = true;
+            if (WaitForExistingFWU)
+            {
+                return;
+            }
+
             Window_Closing(sender, null);
 
             SystemCommands.CloseWindow(this);
@@ -961,7 +966,10 @@ namespace CortexTools3
             if ((msg == WM_SYSCOMMAND) && (wParam.ToInt32() == SC_CLOSE))
             {
                 ClosedByXButtonOrAltF4 = true;
-                Window_Closing(this, null);
+                if (!WaitForExistingFWU)
+                {
+                    Window_Closing(this, null);
+                }
             }
 
             return new IntPtr(msg);
