@@ -37,9 +37,9 @@ namespace CortexTools3
 
                 using (HttpResponseMessage fileDlResponse = await httpClient.GetAsync(this.URL, HttpCompletionOption.ResponseHeadersRead))
                 {
-                    if (fileDlResponse.StatusCode == System.Net.HttpStatusCode.NotFound)
+                    if (!fileDlResponse.IsSuccessStatusCode)
                     {
-                        throw new Exception($"Update file {Path.GetFileName(this.URL)} : {System.Net.HttpStatusCode.NotFound}  Response = {fileDlResponse}");
+                        throw new Exception($"Update file {Path.GetFileName(this.URL)} : {fileDlResponse.StatusCode}  Response = {fileDlResponse}");
                     }
 
                     using Stream streamToReadFrom = await fileDlResponse.Content.ReadAsStreamAsync();
