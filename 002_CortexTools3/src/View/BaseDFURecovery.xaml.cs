@@ -193,6 +193,7 @@ namespace CortexTools3.View
                 // gives an empty list.
                 var splitocom = sb.ToString().Split(new string[] { "COM" }, StringSplitOptions.RemoveEmptyEntries);
 
+                SelectedDFUDevice = null;
                 DFUDevices.Clear();
                 foreach (string com in splitocom)
                 {
@@ -208,6 +209,8 @@ namespace CortexTools3.View
                 string cortexTempDirectory = Path.GetTempPath() + "CortexTools3\\BSRecovery\\";
                 // The native recovery receives the folder, not the file list, so files left over
                 // from an earlier package are removed first.
+                try
+                {
                 if (Directory.Exists(cortexTempDirectory))
                 {
                     var cortexTempDirInfo = new DirectoryInfo(cortexTempDirectory);
@@ -234,6 +237,12 @@ namespace CortexTools3.View
                             DownloadFileList.Add(cortexTempDirectory + e.FileName);
                         }
                     }
+                }
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show(ex.Message);
+                    return;
                 }
 
                 // The native recovery call blocks, so it runs off the UI thread while progress
