@@ -345,9 +345,8 @@ namespace CortexTools3.View
                                                 hasGreatGrandChild = true;
                                                 foreach (XmlNode greatGrandChild in grandChild)
                                                 {
-                                                    // Each great-grandchild must have a first child; an
-                                                    // empty one throws here.
-                                                    data = greatGrandChild.FirstChild.Value;
+                                                    // An empty great-grandchild gives a null value here.
+                                                    data = greatGrandChild.FirstChild?.Value;
 
                                                     if (int.TryParse(data, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out grandChildValue)) //Handle value written as hex.
                                                     {
@@ -411,8 +410,8 @@ namespace CortexTools3.View
                     }
                     else
                     {
-                        // Throws when the node has no children, since FirstChild is then null.
-                        values.Add(node.FirstChild.Value.ToString());
+                        // An empty node, or one whose only child is an element, gives an empty value.
+                        values.Add(node.FirstChild?.Value ?? string.Empty);
                     }
                     string formattedNodeName = _properNames.ContainsKey(node.Name.ToLowerInvariant()) ? _properNames[node.Name.ToLowerInvariant()] : node.Name;
                     // A node with attributes, or a label already used earlier in this annotation,
