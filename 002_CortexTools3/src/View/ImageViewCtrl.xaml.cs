@@ -282,10 +282,6 @@ namespace CortexTools3.View
             //No responses until 500 milliseconds elapsed.
             Application.Current.Dispatcher.BeginInvoke(() =>
             {
-                // Raised on each dispatcher pass before the timer restarts, so while the control
-                // is alive the event repeats every 500 ms.
-                RaiseSelectionChangingEvent();
-
                 // Only one timer runs at a time; a new call replaces the pending one instead of
                 // adding a second.
                 StopTimer();
@@ -298,9 +294,8 @@ namespace CortexTools3.View
                 {
                     StopTimer();
 
-                    // Re-entering with the same args schedules the next cycle, making the loop
-                    // self-sustaining once started.
-                    OnSelectionChanged(e);
+                    // Raised once after 500 ms without a further call.
+                    RaiseSelectionChangingEvent();
                 };
 
                 timer.Start();
