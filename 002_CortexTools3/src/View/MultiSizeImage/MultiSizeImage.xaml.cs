@@ -231,11 +231,11 @@ namespace CortexTools3.View.MultiSizeImage
         }
 
         /// <summary>
-        /// The ContentScale property reads and writes this field, not ContentScaleProperty, so
-        /// assigning it runs neither the coerce nor the change callback.
+        /// The ContentScale property reads and writes ContentScaleProperty, not this field, so
+        /// assigning it runs the coerce and change callbacks.
         /// </summary>
         private double Scale = 0.5;
-        public double ContentScale { get => Scale; set => Scale = value; }
+        public double ContentScale { get => (double)GetValue(ContentScaleProperty); set => SetValue(ContentScaleProperty, value); }
 
         /// <summary>
         /// Content-space size is element size divided by scale. Because the setters write Width and
@@ -476,7 +476,7 @@ namespace CortexTools3.View.MultiSizeImage
             // kept.
             foreach (var source in _availableFrames)
             {
-                if (renderSource.Height == source.Height || renderSource.Width == renderSource.Width)
+                if (renderSource.Height == source.Height || renderSource.Width == source.Width)
                 {
                     renderSource = source;
                     hasSelectedRenderOption = true;
@@ -550,7 +550,7 @@ namespace CortexTools3.View.MultiSizeImage
         }
         private void ZoomPointToViewportCenter(double newContentScale, Point contentZoomFocus)
         {
-            // Clamped here because the ContentScale setter skips the coerce callback.
+            // Clamped here as well as in the coerce callback.
             newContentScale = Math.Min(
                 Math.Max(newContentScale, MinContentScale),
                 MaxContentScale);
