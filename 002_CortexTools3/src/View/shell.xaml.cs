@@ -69,19 +69,18 @@ namespace CortexTools3.View
         }
 
         /// <summary>
-        /// Retrieves instance of TService by returning GetAllInstances as a Type
+        /// Retrieves instance of TService by returning GetInstance as a Type
         /// <returns> Returns the Shell of  TService </returns>
         /// </summary>
         public TService GetInstance<TService>()
         {
-            // Casts the sequence itself, not an element, to TService; this works only when
-            // TService is a type a List of Shell converts to.
-            return (TService)GetAllInstances<TService>();
+            // Casts the single instance for TService; types other than Shell give null.
+            return (TService)GetInstance(typeof(TService));
         }
 
         public TService GetInstance<TService>(string key)
         {
-            return (TService)GetAllInstances<TService>();
+            return GetInstance<TService>();
         }
 
         public object GetService(Type serviceType)
