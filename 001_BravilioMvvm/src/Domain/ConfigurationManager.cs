@@ -199,7 +199,7 @@ namespace Bravilio.Mvvm.Domain
 		{
 			try
 			{
-				XmlNodeList xmlNodeList = (XmlNodeList)dataContext;
+				XmlNodeList configNodes = (XmlNodeList)dataContext;
 				if (CurrentView != null)
 				{
 					ConfigurationTree = CurrentView;
@@ -222,37 +222,37 @@ namespace Bravilio.Mvvm.Domain
 				_fileCommandQDiffStngs.Clear();
 				_fileSettings.Clear();
 				_configReader8200Settings.Clear();
-				foreach (XmlNode item2 in xmlNodeList)
+				foreach (XmlNode categoryNode in configNodes)
 				{
 					// Any node whose name contains "category" becomes a top-level node. Its
 					// subcategory children become child nodes, and each item stores its own
 					// OuterXml for building its option page later.
-					if (item2.Name.Contains("category"))
+					if (categoryNode.Name.Contains("category"))
 					{
-						TreeViewItem treeViewItem = new TreeViewItem();
-						treeViewItem.Header = GetConfigStringLocale(item2.Attributes["ID"].Value, ConfigSettingsLocale.Text, AppendDefChars: false);
-						treeViewItem.ToolTip = treeViewItem.Header;
-						treeViewItem.Selected += ConfigurationTreeNode_Selected;
-						ConfigurationTree.Items.Add(treeViewItem);
-						_configurationTreeControls.Add(treeViewItem, item2.OuterXml);
-						XmlNodeList xmlNodeList2 = item2.SelectNodes("./subcategory");
-						if (xmlNodeList2.Count > 0)
+						TreeViewItem categoryItem = new TreeViewItem();
+						categoryItem.Header = GetConfigStringLocale(categoryNode.Attributes["ID"].Value, ConfigSettingsLocale.Text, AppendDefChars: false);
+						categoryItem.ToolTip = categoryItem.Header;
+						categoryItem.Selected += ConfigurationTreeNode_Selected;
+						ConfigurationTree.Items.Add(categoryItem);
+						_configurationTreeControls.Add(categoryItem, categoryNode.OuterXml);
+						XmlNodeList subcategoryNodes = categoryNode.SelectNodes("./subcategory");
+						if (subcategoryNodes.Count > 0)
 						{
-							foreach (XmlNode item3 in xmlNodeList2)
+							foreach (XmlNode subcategoryNode in subcategoryNodes)
 							{
-								TreeViewItem treeViewItem2 = new TreeViewItem();
-								treeViewItem2.Header = GetConfigStringLocale(item3.Attributes["ID"].Value, ConfigSettingsLocale.Text, AppendDefChars: false);
-								treeViewItem2.ToolTip = treeViewItem2.Header;
-								treeViewItem2.Selected += ConfigurationTreeNode_Selected;
-								treeViewItem.Items.Add(treeViewItem2);
-								_configurationTreeControls.Add(treeViewItem2, item3.OuterXml);
+								TreeViewItem subcategoryItem = new TreeViewItem();
+								subcategoryItem.Header = GetConfigStringLocale(subcategoryNode.Attributes["ID"].Value, ConfigSettingsLocale.Text, AppendDefChars: false);
+								subcategoryItem.ToolTip = subcategoryItem.Header;
+								subcategoryItem.Selected += ConfigurationTreeNode_Selected;
+								categoryItem.Items.Add(subcategoryItem);
+								_configurationTreeControls.Add(subcategoryItem, subcategoryNode.OuterXml);
 								// Selecting each node as it is added builds its page. The final
 								// selection of the first top-level node decides which page is
 								// shown at the end.
-								treeViewItem2.IsSelected = true;
+								subcategoryItem.IsSelected = true;
 							}
 						}
-						treeViewItem.IsSelected = true;
+						categoryItem.IsSelected = true;
 					}
 				}
 				if (ConfigurationTree.Items.Count > 0)
@@ -307,25 +307,25 @@ namespace Bravilio.Mvvm.Domain
 					{
 						return;
 					}
-					int num = 0;
-					string text = reader.ModelName + "_" + reader.ApplicationFirmwareVersion;
-					System.Version zero = new System.Version();
+					int selectedIndex = 0;
+					string modelAndFirmware = reader.ModelName + "_" + reader.ApplicationFirmwareVersion;
+					System.Version highestVersion = new System.Version();
 					foreach (RadioButton configXMLFileCtrl in _configXMLFileCtrls)
 					{
-						// An exact model and firmware match wins at once. Setting num to -1 marks
-						// that the button is already checked, so the fallback selection below is
-						// skipped.
-						if (configXMLFileCtrl.ToolTip.Equals(text))
+						// An exact model and firmware match wins at once. Setting selectedIndex to -1
+						// marks that the button is already checked, so the fallback selection below
+						// is skipped.
+						if (configXMLFileCtrl.ToolTip.Equals(modelAndFirmware))
 						{
 							configXMLFileCtrl.IsChecked = true;
-							num = -1;
+							selectedIndex = -1;
 							break;
 						}
 						// A CR900FD reader falls back to the CR900 definition, because no
 						// definition carries the CR900FD name in its content.
 						if (configXMLFileCtrl.Content.Equals("CR900") && reader.ModelName.Equals("CR900FD"))
 						{
-							num = _configXMLFileCtrls.IndexOf(configXMLFileCtrl);
+							selectedIndex = _configXMLFileCtrls.IndexOf(configXMLFileCtrl);
 						}
 						else if (configXMLFileCtrl.Content.Equals(reader.ModelName))
 						{
@@ -333,26 +333,26 @@ namespace Bravilio.Mvvm.Domain
 							// For content "CR950" and tooltip "CR950_1.2.3", the substring starts
 							// at index 6 and yields "1.2.3".
 							System.Version version = new System.Version().VersionExtensionMethod(configXMLFileCtrl.ToolTip.ToString().Substring(configXMLFileCtrl.Content.ToString().Length + 1));
-							// Keeps the highest version seen for this model. Since zero starts as
-							// 0.0, a definition whose version parses no higher than 0.0 is never
+							// Keeps the highest version seen for this model. Since highestVersion starts
+							// as 0.0, a definition whose version parses no higher than 0.0 is never
 							// picked by this branch.
-							if (version > zero)
+							if (version > highestVersion)
 							{
-								zero = version;
-								num = _configXMLFileCtrls.IndexOf(configXMLFileCtrl);
+								highestVersion = version;
+								selectedIndex = _configXMLFileCtrls.IndexOf(configXMLFileCtrl);
 							}
 						}
 					}
-					if (num != -1)
+					if (selectedIndex != -1)
 					{
 						// Setting IsChecked to true on a button that is already checked raises no
 						// Checked event, so the previous output text is removed here instead.
-						if (_configXMLFileCtrls[num].IsChecked == true)
+						if (_configXMLFileCtrls[selectedIndex].IsChecked == true)
 						{
 							ConfigRemoveAllFromOutputTextTab(null, true);
 						}
-						_configXMLFileCtrls[num].IsChecked = true;
-						_configXMLFileCtrlSelIndex = num;
+						_configXMLFileCtrls[selectedIndex].IsChecked = true;
+						_configXMLFileCtrlSelIndex = selectedIndex;
 					// The selected index is passed together with the list, so the loader works on
 					// the same button that was just checked.
 					List<RadioButton> controls = _configXMLFileCtrls;
@@ -367,37 +367,32 @@ namespace Bravilio.Mvvm.Domain
 					// Every *.xml file under the executable's folder, subfolders included, whose
 					// path contains "conf_cr" counts as a device definition. One radio button is
 					// made per file.
-					IEnumerable<string> source = from @file in Directory.GetFiles(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\", "*.xml", SearchOption.AllDirectories)
+					IEnumerable<string> definitionFiles = from @file in Directory.GetFiles(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\", "*.xml", SearchOption.AllDirectories)
 						where @file.Contains("conf_cr")
 						select @file;
-					IEnumerable<string> enumerable = source.Select((string @file) => @file);
 					_configXMLFileCtrls.Clear();
-					foreach (string file in enumerable)
+					foreach (string file in definitionFiles)
 					{
 						XmlDocument xmlDocument = new XmlDocument();
-						TreeView treeView = new TreeView();
-						treeView.Width = ConfigurationTree.MinHeight;
-						new StackPanel();
-						new Dictionary<TreeViewItem, string>();
 						xmlDocument.Load(file);
 						xmlDocument.PreserveWhitespace = false;
-						XmlNodeList xmlNodeList = xmlDocument.SelectNodes("/configTab/config");
+						XmlNodeList configNodes = xmlDocument.SelectNodes("/configTab/config");
 						// Every definition file must have /configTab/config with a reader
 						// attribute and an fwVersion text node. Otherwise a null reference ends
 						// the whole scan in the catch below, and files not yet read get no button.
-						string value = xmlDocument.SelectSingleNode("/configTab/config").Attributes["reader"].Value;
-						string value2 = xmlDocument.SelectSingleNode("/configTab/config/fwVersion/text()").Value;
+						string readerName = xmlDocument.SelectSingleNode("/configTab/config").Attributes["reader"].Value;
+						string firmwareVersion = xmlDocument.SelectSingleNode("/configTab/config/fwVersion/text()").Value;
 						RadioButton radioButton = new RadioButton();
-						radioButton.Content = value;
+						radioButton.Content = readerName;
 						radioButton.MinWidth = 70.0;
 						radioButton.Margin = new Thickness(0.0, 0.0, 0.0, 5.0);
 						// The tooltip holds "Model_Firmware". LoadConfigurationTree matches on it
 						// and parses the version back out of it, so the format must stay the same
 						// in both places.
-						radioButton.ToolTip = value + "_" + value2;
+						radioButton.ToolTip = readerName + "_" + firmwareVersion;
 						// Only the children of the first config element are kept.
 						// ConfigReaderSelectionChanged casts this DataContext back to XmlNodeList.
-						radioButton.DataContext = xmlNodeList[0].ChildNodes;
+						radioButton.DataContext = configNodes[0].ChildNodes;
 						radioButton.GroupName = "ConfigXML";
 						radioButton.Checked += ConfigXMLCtrlRdBtnSettingChanged;
 						_configXMLFileCtrls.Add(radioButton);
@@ -440,16 +435,16 @@ namespace Bravilio.Mvvm.Domain
 				// outputTextUnchecked, defaultText or toolTip. Text and any other value read the
 				// text element.
 				string xpath = ((IDType != ConfigSettingsLocale.Text) ? ((IDType == ConfigSettingsLocale.OutputText) ? ("//language[@culture='" + UiCulture + "']//*[@ID='" + valID + "']//outputText//text()") : ((IDType == ConfigSettingsLocale.OutputTextChecked) ? ("//language[@culture='" + UiCulture + "']//*[@ID='" + valID + "']//outputTextChecked//text()") : ((IDType == ConfigSettingsLocale.OutputTextUnchecked) ? ("//language[@culture='" + UiCulture + "']//*[@ID='" + valID + "']//outputTextUnchecked//text()") : ((IDType == ConfigSettingsLocale.DefaultText) ? ("//language[@culture='" + UiCulture + "']//*[@ID='" + valID + "']//defaultText//text()") : ((IDType == ConfigSettingsLocale.ToolTip) ? ("//language[@culture='" + UiCulture + "']//*[@ID='" + valID + "']//toolTip//text()") : ("//language[@culture='" + UiCulture + "']//*[@ID='" + valID + "']//text//text()")))))) : ("//language[@culture='" + UiCulture + "']//*[@ID='" + valID + "']//text//text()"));
-				XmlNode xmlNode = docLocale.SelectSingleNode(xpath);
-				if (xmlNode != null)
+				XmlNode textNode = docLocale.SelectSingleNode(xpath);
+				if (textNode != null)
 				{
 					if (!AppendDefChars)
 					{
-						return xmlNode.Value.Trim();
+						return textNode.Value.Trim();
 					}
 					// With AppendDefChars the string is wrapped as a suffix, so "Baud" becomes "
 					// (Baud)". A missing entry, or any error, returns null.
-					return " (" + xmlNode.Value.Trim() + ")";
+					return " (" + textNode.Value.Trim() + ")";
 				}
 			}
 			catch (Exception ex)
@@ -462,39 +457,38 @@ namespace Bravilio.Mvvm.Domain
 
 		private List<Setting> GetConfigItemSettings(string optionID, string ID, XmlNode node)
 		{
-			List<Setting> list = new List<Setting>();
-			List<SettingAddrNValues> list2 = new List<SettingAddrNValues>();
+			List<Setting> settings = new List<Setting>();
+			List<SettingAddrNValues> addrNValues = new List<SettingAddrNValues>();
 			try
 			{
 				// Register elements are used if any exist, otherwise command elements. The key is
 				// the address text, or the mnemonic text if there is no address.
-				XmlNodeList xmlNodeList = node.SelectNodes("register");
-				if (xmlNodeList.Count == 0)
+				XmlNodeList registerNodes = node.SelectNodes("register");
+				if (registerNodes.Count == 0)
 				{
-					xmlNodeList = node.SelectNodes("command");
+					registerNodes = node.SelectNodes("command");
 				}
-				foreach (XmlNode item in xmlNodeList)
+				foreach (XmlNode registerNode in registerNodes)
 				{
-					_ = string.Empty;
 					string address = null;
-					XmlNode xmlNode = item.SelectSingleNode("address/text()");
-					if (xmlNode == null)
+					XmlNode addressNode = registerNode.SelectSingleNode("address/text()");
+					if (addressNode == null)
 					{
-						xmlNode = item.SelectSingleNode("mnemonic/text()");
+						addressNode = registerNode.SelectSingleNode("mnemonic/text()");
 					}
-					if (xmlNode != null)
+					if (addressNode != null)
 					{
-						address = xmlNode.Value;
+						address = addressNode.Value;
 					}
-					XmlNodeList xmlNodeList2 = item.SelectNodes("*[not(self::address)]");
-					if (xmlNodeList2.Count == 0)
+					XmlNodeList valueNodes = registerNode.SelectNodes("*[not(self::address)]");
+					if (valueNodes.Count == 0)
 					{
-						xmlNodeList2 = item.SelectNodes("*[not(self::mnemonic)]");
+						valueNodes = registerNode.SelectNodes("*[not(self::mnemonic)]");
 					}
-					List<SettingValue> list3 = new List<SettingValue>();
-					foreach (XmlNode item2 in xmlNodeList2)
+					List<SettingValue> values = new List<SettingValue>();
+					foreach (XmlNode valueNode in valueNodes)
 					{
-						foreach (XmlAttribute attribute in item2.Attributes)
+						foreach (XmlAttribute attribute in valueNode.Attributes)
 						{
 							if (attribute.Value.Contains("#"))
 							{
@@ -508,80 +502,79 @@ namespace Bravilio.Mvvm.Domain
 							// of a matchValue element is stored under "matchValue".
 							if (attribute.Name.CompareTo(ConfigSettingsValueType.bitRangeValue.ToString()) == 0)
 							{
-								list3.Add(new SettingValue(ConfigSettingsValueType.bitValue.ToString(), attribute.Value));
+								values.Add(new SettingValue(ConfigSettingsValueType.bitValue.ToString(), attribute.Value));
 							}
-							else if (item2.Name == "matchValue")
+							else if (valueNode.Name == "matchValue")
 							{
-								list3.Add(new SettingValue(item2.Name, attribute.Value));
+								values.Add(new SettingValue(valueNode.Name, attribute.Value));
 							}
 							else
 							{
-								list3.Add(new SettingValue(attribute.Name, attribute.Value));
+								values.Add(new SettingValue(attribute.Name, attribute.Value));
 							}
 						}
 					}
 					// The kind of entry comes from the name of the first non-address child. If no
 					// such child exists, this indexing throws and the catch returns an empty list.
-					SettingAddrNValues item3 = new SettingAddrNValues(address, xmlNodeList2[0].Name, list3);
-					list2.Add(item3);
+					SettingAddrNValues addrNValue = new SettingAddrNValues(address, valueNodes[0].Name, values);
+					addrNValues.Add(addrNValue);
 				}
-				XmlNodeList xmlNodeList3 = node.SelectNodes("keyboardProfile");
+				XmlNodeList profileNodes = node.SelectNodes("keyboardProfile");
 				List<SettingValue> valOnChange = new List<SettingValue>();
-				foreach (XmlNode item4 in xmlNodeList3)
+				foreach (XmlNode profileNode in profileNodes)
 				{
-					string text = string.Empty;
-					XmlNode xmlNode2 = item4.SelectSingleNode("languageName/text()");
-					if (xmlNode2 != null)
+					string languageName = string.Empty;
+					XmlNode languageNode = profileNode.SelectSingleNode("languageName/text()");
+					if (languageNode != null)
 					{
-						text = xmlNode2.Value;
+						languageName = languageNode.Value;
 					}
-					// The name is always "languageName". When that element is absent, xmlNode2 is
+					// The name is always "languageName". When that element is absent, languageNode is
 					// null and this line throws.
-					valOnChange.Add(new SettingValue(xmlNode2.ParentNode.Name, text));
+					valOnChange.Add(new SettingValue(languageNode.ParentNode.Name, languageName));
 				}
-				Setting item5 = new Setting(optionID, ID, list2, valOnChange);
-				list.Add(item5);
+				Setting setting = new Setting(optionID, ID, addrNValues, valOnChange);
+				settings.Add(setting);
 			}
 			catch (Exception ex)
 			{
 				MessageBox.Show(ex.Message);
 			}
-			return list;
+			return settings;
 		}
 
 		private List<Setting> GetConfigItemSelectionReg(XmlNode node, string optionID)
 		{
-			List<Setting> list = new List<Setting>();
-			List<SettingAddrNValues> list2 = new List<SettingAddrNValues>();
+			List<Setting> settings = new List<Setting>();
+			List<SettingAddrNValues> addrNValues = new List<SettingAddrNValues>();
 			try
 			{
-				XmlNodeList xmlNodeList = node.SelectNodes("selectionRegister");
-				if (xmlNodeList.Count == 0)
+				XmlNodeList registerNodes = node.SelectNodes("selectionRegister");
+				if (registerNodes.Count == 0)
 				{
-					xmlNodeList = node.SelectNodes("selectionCommand");
+					registerNodes = node.SelectNodes("selectionCommand");
 				}
-				foreach (XmlNode item in xmlNodeList)
+				foreach (XmlNode registerNode in registerNodes)
 				{
-					_ = string.Empty;
-					string text = null;
-					XmlNode xmlNode = item.SelectSingleNode("address/text()");
-					if (xmlNode == null)
+					string address = null;
+					XmlNode addressNode = registerNode.SelectSingleNode("address/text()");
+					if (addressNode == null)
 					{
-						xmlNode = item.SelectSingleNode("mnemonic/text()");
+						addressNode = registerNode.SelectSingleNode("mnemonic/text()");
 					}
-					if (xmlNode != null)
+					if (addressNode != null)
 					{
-						text = xmlNode.Value;
+						address = addressNode.Value;
 					}
-					XmlNodeList xmlNodeList2 = item.SelectNodes("*[not(self::address)]");
-					if (xmlNodeList2.Count == 0)
+					XmlNodeList valueNodes = registerNode.SelectNodes("*[not(self::address)]");
+					if (valueNodes.Count == 0)
 					{
-						xmlNodeList2 = item.SelectNodes("*[not(self::mnemonic)]");
+						valueNodes = registerNode.SelectNodes("*[not(self::mnemonic)]");
 					}
-					foreach (XmlNode item2 in xmlNodeList2)
+					foreach (XmlNode valueNode in valueNodes)
 					{
-						List<SettingValue> list3 = new List<SettingValue>();
-						foreach (XmlAttribute attribute in item2.Attributes)
+						List<SettingValue> values = new List<SettingValue>();
+						foreach (XmlAttribute attribute in valueNode.Attributes)
 						{
 							if (attribute.Value.Contains("#"))
 							{
@@ -592,60 +585,60 @@ namespace Bravilio.Mvvm.Domain
 								// When reader defaults replace the XML defaults, the default value
 								// for this hex address comes from the reader. A key that is not
 								// hex text keeps the XML value.
-								if (!IsXMLCurrentDefault && int.TryParse(text, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out int defRegAddr) && _regReaderDefaults.ContainsKey(defRegAddr))
+								if (!IsXMLCurrentDefault && int.TryParse(address, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out int defRegAddr) && _regReaderDefaults.ContainsKey(defRegAddr))
 								{
-									list3.Add(new SettingValue(ConfigSettingsValueType.value.ToString(), _regReaderDefaults[defRegAddr]));
+									values.Add(new SettingValue(ConfigSettingsValueType.value.ToString(), _regReaderDefaults[defRegAddr]));
 								}
 								else
 								{
-									list3.Add(new SettingValue(ConfigSettingsValueType.value.ToString(), attribute.Value));
+									values.Add(new SettingValue(ConfigSettingsValueType.value.ToString(), attribute.Value));
 								}
 							}
 							else
 							{
-								if (attribute.Name.CompareTo(ConfigSettingsValueType.bitValue.ToString()) == 0 && !IsXMLCurrentDefault && int.TryParse(text, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out int bitRegAddr) && _regReaderDefaults.ContainsKey(bitRegAddr))
+								if (attribute.Name.CompareTo(ConfigSettingsValueType.bitValue.ToString()) == 0 && !IsXMLCurrentDefault && int.TryParse(address, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out int bitRegAddr) && _regReaderDefaults.ContainsKey(bitRegAddr))
 								{
 									attribute.Value = _regReaderDefaults[bitRegAddr];
 								}
-								list3.Add(new SettingValue(attribute.Name, attribute.Value));
+								values.Add(new SettingValue(attribute.Name, attribute.Value));
 							}
 						}
 						// Only defaultValue and defaultBitValue children produce entries. Other
 						// children are read but dropped.
-						switch (item2.Name)
+						switch (valueNode.Name)
 						{
 						case "defaultValue":
-							list2.Add(new SettingAddrNValues(text, ConfigSettingsValueType.value.ToString(), list3));
+							addrNValues.Add(new SettingAddrNValues(address, ConfigSettingsValueType.value.ToString(), values));
 							break;
 						case "defaultBitValue":
-							list2.Add(new SettingAddrNValues(text, ConfigSettingsValueType.bitCommand.ToString(), list3));
+							addrNValues.Add(new SettingAddrNValues(address, ConfigSettingsValueType.bitCommand.ToString(), values));
 							break;
 						}
 					}
 				}
-				XmlNodeList xmlNodeList3 = node.SelectNodes("selectionFile");
-				List<SettingValue> list4 = new List<SettingValue>();
-				foreach (XmlNode item3 in xmlNodeList3)
+				XmlNodeList selectionFileNodes = node.SelectNodes("selectionFile");
+				List<SettingValue> selectionFileValues = new List<SettingValue>();
+				foreach (XmlNode selectionFileNode in selectionFileNodes)
 				{
-					string text2 = string.Empty;
-					XmlNode xmlNode2 = item3.SelectSingleNode("languageName/text()");
-					if (xmlNode2 != null)
+					string languageName = string.Empty;
+					XmlNode languageNode = selectionFileNode.SelectSingleNode("languageName/text()");
+					if (languageNode != null)
 					{
-						text2 = xmlNode2.Value;
+						languageName = languageNode.Value;
 					}
-					list4.Add(new SettingValue(xmlNode2.ParentNode.Name, text2));
+					selectionFileValues.Add(new SettingValue(languageNode.ParentNode.Name, languageName));
 				}
-				Setting item4 = new Setting(null, null, list2, list4);
-				list.Add(item4);
+				Setting setting = new Setting(null, null, addrNValues, selectionFileValues);
+				settings.Add(setting);
 				// Entries that share an address are recorded as bit values combined into one
 				// register.
-				ConfigCheckForCombinedBitValues(list2);
+				ConfigCheckForCombinedBitValues(addrNValues);
 			}
 			catch (Exception ex)
 			{
 				MessageBox.Show(ex.Message);
 			}
-			return list;
+			return settings;
 		}
 
 		/// <summary>
@@ -669,7 +662,6 @@ namespace Bravilio.Mvvm.Domain
 						{
 							continue;
 						}
-						new List<string>();
 						// The list is created only the first time an address is seen. The append
 						// below relies on i and j having the same address.
 						if (!_configCombinedBitValues.ContainsKey(int.Parse(LstStngAddrNvals[i].Address, NumberStyles.HexNumber)))
@@ -727,7 +719,7 @@ namespace Bravilio.Mvvm.Domain
 					{
 						PrefixAndSuffixView.Visibility = Visibility.Collapsed;
 						ConfigurationOptionsView.Visibility = Visibility.Visible;
-						string value = _configurationTreeControls[treeViewItem];
+						string nodeXml = _configurationTreeControls[treeViewItem];
 						// Selected is a routed event that also reaches parent items. Only the item
 						// that is actually selected builds the page.
 						if (!treeViewItem.IsSelected)
@@ -735,36 +727,36 @@ namespace Bravilio.Mvvm.Domain
 							return;
 						}
 						ConfigurationOptions.Children.Clear();
-						if (value.Length > 0)
+						if (nodeXml.Length > 0)
 						{
 							XmlDocument xmlDocument = new XmlDocument();
-							xmlDocument.Load(new StringReader(value));
-							XmlNodeList xmlNodeList = xmlDocument.SelectNodes("/" + xmlDocument.DocumentElement.Name + "/groupBox");
+							xmlDocument.Load(new StringReader(nodeXml));
+							XmlNodeList groupBoxNodes = xmlDocument.SelectNodes("/" + xmlDocument.DocumentElement.Name + "/groupBox");
 							GroupBox groupBox = new GroupBox();
 							groupBox.Margin = new Thickness(0.0, 0.0, 0.0, 6.0);
-							foreach (XmlNode item in xmlNodeList)
+							foreach (XmlNode groupBoxNode in groupBoxNodes)
 							{
 								// Each groupBox is named "Top" unless it has a groupBoxName. The
 								// same GroupBox instance is reused for every groupBox node.
 								groupBox.Name = "Top";
-								if (item.Attributes.Count > 0 && item.Attributes["groupBoxName"] != null)
+								if (groupBoxNode.Attributes.Count > 0 && groupBoxNode.Attributes["groupBoxName"] != null)
 								{
-									groupBox.Name = item.Attributes["groupBoxName"].Value;
+									groupBox.Name = groupBoxNode.Attributes["groupBoxName"].Value;
 								}
-								ConfigurationFactory.AddSubConfigNodes(item, groupBox);
+								ConfigurationFactory.AddSubConfigNodes(groupBoxNode, groupBox);
 							}
 						}
 						// Startup selections are applied after the controls are built and then
 						// cleared, so they take effect only once.
-						foreach (Control item2 in _initStartUpSelection)
+						foreach (Control startUpControl in _initStartUpSelection)
 						{
-							if (item2 is CheckBox)
+							if (startUpControl is CheckBox)
 							{
-								((CheckBox)item2).IsChecked = true;
+								((CheckBox)startUpControl).IsChecked = true;
 							}
-							else if (item2 is RadioButton)
+							else if (startUpControl is RadioButton)
 							{
-								((RadioButton)item2).IsChecked = true;
+								((RadioButton)startUpControl).IsChecked = true;
 							}
 						}
 						_initStartUpSelection.Clear();
