@@ -65,10 +65,10 @@ namespace Bravilio.Mvvm.Domain
 					sTrack = ((List<Setting>)rdoBtn.DataContext).First().OptionID;
 					// The first exception mode cannot be restored as a default. It is cleared, and
 					// the CommNoChange radio button is selected in its place.
-					if (sTrack == ConfigExcepModes[0])//161001
+					if (sTrack == ConfigExcepModes[0])
 					{
 						rdoBtn.IsChecked = false;
-                        ((RadioButton)_configAllControls["CommNoChange"].First()).IsChecked = true; //161001
+                        ((RadioButton)_configAllControls["CommNoChange"].First()).IsChecked = true;
 					}
 					else if (dicDefaultCtrls.ContainsKey(sTrack))
 					{
@@ -131,7 +131,6 @@ namespace Bravilio.Mvvm.Domain
                     
 				if (MessageBoxResult.Yes == MessageBox.Show(MainWindowRes.DFDClearListItems, ResourceLibrary.Brand.Properties.Resources.WindowTitle, MessageBoxButton.YesNo, MessageBoxImage.Question))
 				{
-					//161001
 					ConfigClearPSListBoxItems(ConfigPSState.Both);//Clears out Prefix, Suffix on Main Window
 					// DisplayDefault is turned off around the removal so that default tracks are
 					// not put back while clearing. It must be turned back on afterwards.
@@ -351,7 +350,7 @@ namespace Bravilio.Mvvm.Domain
 					if (settings.Contains("Invalid File"))
 					{
 						//Scanner does not have a default prefix/suffix
-						_configDefPSStatus = _configDefPSStatus & (isDefPrefix ? ~ConfigReaderDefPSStatus.DefPrefixSupported : ~ConfigReaderDefPSStatus.DefSuffixSupported); //161220
+						_configDefPSStatus = _configDefPSStatus & (isDefPrefix ? ~ConfigReaderDefPSStatus.DefPrefixSupported : ~ConfigReaderDefPSStatus.DefSuffixSupported);
 						return;
 					}
 
@@ -476,7 +475,7 @@ namespace Bravilio.Mvvm.Domain
 								for (int count = 0; count < splitChars.Count(); count++)
 								{   //After Protocol folder = 27
 									// At index 27, a value of "8" is stored as "2".
-									if (count == 27 && splitChars[count].Equals("8")) //161001
+									if (count == 27 && splitChars[count].Equals("8"))
 									{   // 00. Protocol technophase is 2 instead of 1. So changed the value to 2.
 										splitChars[count] = "2";
 									}
@@ -490,7 +489,7 @@ namespace Bravilio.Mvvm.Domain
 				}
 				else
 				{
-					GetConfigState = ConfigGetSettingsState.Failed; //161001
+					GetConfigState = ConfigGetSettingsState.Failed;
 				}
 			}
 			catch (Exception ex)
@@ -905,7 +904,7 @@ namespace Bravilio.Mvvm.Domain
 
 
 
-		internal  void LoadPrefixFromList(List<string> Prefixes, bool PrefixDoSplit, bool SuffixDoSplit, bool settingsFromCRBfile)//161001
+		internal  void LoadPrefixFromList(List<string> Prefixes, bool PrefixDoSplit, bool SuffixDoSplit, bool settingsFromCRBfile)
 		{
 			try
 			{
@@ -928,7 +927,7 @@ namespace Bravilio.Mvvm.Domain
 			}
 		}
 
-		internal  void LoadSuffixFromList(List<string> Suffixes, bool PrefixDoSplit, bool SuffixDoSplit, bool settingsFromCRBfile)//161001
+		internal  void LoadSuffixFromList(List<string> Suffixes, bool PrefixDoSplit, bool SuffixDoSplit, bool settingsFromCRBfile)
 		{
 			try
 			{
