@@ -1369,7 +1369,7 @@ namespace Bravilio.Mvvm.ViewModel
               checkBoxButton.Name = control.Attributes["checkBoxName"].Value;
               checkBoxButton.Content = GetConfigStringLocale(control.Attributes["ID"].Value, ConfigSettingsLocale.Text, false);
               checkBoxButton.ToolTip = GetConfigStringLocale(control.Attributes["ID"].Value, ConfigSettingsLocale.ToolTip, false);
-              checkBoxButton.DataContext = (object)GetConfigItemSettings(child.Attributes["ID"].Value, control.Attributes["ID"].Value, control);
+              checkBoxButton.DataContext = GetConfigItemSettings(child.Attributes["ID"].Value, control.Attributes["ID"].Value, control);
               checkBoxButton.Checked += new RoutedEventHandler(ConfigCheckButtonSettingChanged);
               checkBoxButton.Unchecked += new RoutedEventHandler(ConfigCheckButtonSettingChanged);
 
@@ -1420,7 +1420,7 @@ namespace Bravilio.Mvvm.ViewModel
               slider.Maximum = parseValue;
               int.TryParse(control.SelectSingleNode("smallChange/text()").Value.Trim(), out parseValue);
               slider.SmallChange = parseValue;
-              slider.DataContext = (object)GetConfigItemSettings(child.Attributes["ID"].Value, trackBarNode.Attributes["ID"].Value, control);
+              slider.DataContext = GetConfigItemSettings(child.Attributes["ID"].Value, trackBarNode.Attributes["ID"].Value, control);
 
               // Make track bar to accept hex values also
               bool decimalValue = control.SelectSingleNode("decimalValue/text()").Value == "true" ? true : false;
