@@ -396,7 +396,7 @@ namespace CortexTools3
             // right now CortexWedge, the Cortex Manufacturing Software and CortexTools2.
             string[] conflictingApplications = { "CortexWedge", "Cortex_Manufacturing", "CortexTools2"};
             string message = ResourceLibrary.Brand.Properties.Resources.WindowTitle;
-            string description = ResourceLibrary.LocalResources.MainWindowRes.KeyboardServiceWarning;
+            string description;
 
             for (int index = 0; index < conflictingApplications.Length; index++)
             {

@@ -1003,8 +1003,6 @@ namespace Bravilio.Mvvm.Domain
                         return countCheck;
                     }
 
-                    List<ConfigListItem> newItemList = new List<ConfigListItem>();
-
                     if (!string.IsNullOrEmpty(PSSlist) && (!PSStartWith.Equals(PSSlist)))
                     {
 
