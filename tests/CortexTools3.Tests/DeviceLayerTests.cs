@@ -44,6 +44,21 @@ namespace CortexTools3.Tests
         }
 
         [Fact]
+        public void ListedReadersSortByPortNumberWithOtherPathsAfter()
+        {
+            var readers = new List<ReaderMethods.CodeDevice>(ListedReaders().Values)
+            {
+                new ReaderMethods.CodeDevice(ReaderMethods.Code_DeviceType.CodeDevice_Serial, "COM12", 0),
+                new ReaderMethods.CodeDevice(ReaderMethods.Code_DeviceType.CodeDevice_Serial, "COM3", 0),
+            };
+
+            readers.Sort();
+
+            Assert.Equal(new[] { "COM3", "COM12", "HID#1A01", "HID#1A02" }, readers.ConvertAll(reader => reader.path));
+            Assert.Equal(0, readers[0].CompareTo(readers[0]));
+        }
+
+        [Fact]
         public void ACommandsReplyComesBackThroughTheDataCallback()
         {
             var reader = ListedReaders()["HID#1A01"];

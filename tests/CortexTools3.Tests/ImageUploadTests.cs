@@ -57,6 +57,17 @@ namespace CortexTools3.Tests
             Assert.Equal(new byte[] { 2 }, File.ReadAllBytes(folder + "\\a.jpg1Jpg"));
         }
 
+        [Fact]
+        public void AChunkAsLongAsTheBufferedImageIsAppendedToIt()
+        {
+            string file = Path.Combine(Directory.CreateTempSubdirectory().FullName, "part.jpg");
+            var imageFile = new ImageFormatFile { BufferedContent = new byte[] { 1, 2 } };
+
+            string written = imageFile.AppendImageToFile(new byte[] { 3, 4 }, file);
+
+            Assert.Equal(new byte[] { 1, 2, 3, 4 }, File.ReadAllBytes(written));
+        }
+
         [Theory]
         [InlineData("BM not a grey map")]
         [InlineData("P5\n2 2\n255\n\x01")]

@@ -144,21 +144,21 @@ namespace Bravilio.Mvvm.Domain
         #endregion
         #region functions
         /// <summary>
-        /// Terminal state is set even when OpenDevice does not return 0; only Connected depends on
-        /// a successful open.
+        /// Connects the terminal and sends the command only when OpenDevice returns 0; a reader
+        /// that fails to open stays as it was.
         /// </summary>
         internal void ConnectTerminal(string command)
         {
             if (OpenDevice() == 0)
             {
                 Connected = true;
-            }
-            TerminalConnected = true;
-            DeviceStatus = DeviceStatusOptions.TerminalConnected;
+                TerminalConnected = true;
+                DeviceStatus = DeviceStatusOptions.TerminalConnected;
 
-            // The command is sent after the status is updated, so observers already see
-            // TerminalConnected.
-            TerminalSendData(command);
+                // The command is sent after the status is updated, so observers already see
+                // TerminalConnected.
+                TerminalSendData(command);
+            }
         }
         #endregion
     }

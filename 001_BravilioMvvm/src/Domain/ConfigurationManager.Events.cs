@@ -533,9 +533,9 @@ namespace Bravilio.Mvvm.Domain {
 
         internal void LoadConfigurationFile() {
             try {
-                // Returns early unless there are both prefix/suffix items and settings in the
-                // current view.
-                if(!CheckForConfigurationItemChanges()) { return; }
+                // Items in the current view are only replaced when the user agrees; an empty view
+                // loads at once.
+                if(CheckForConfigurationItemChanges() && MessageBoxResult.No == MessageBox.Show(ResourceLibrary.LocalResources.MainWindowRes.ConfigTabUnsavedSettings, ResourceLibrary.Brand.Properties.Resources.WindowTitle, MessageBoxButton.YesNo, MessageBoxImage.Question)) { return; }
                 Microsoft.Win32.OpenFileDialog dlg = new Microsoft.Win32.OpenFileDialog();
                 dlg.Filter = ResourceLibrary.LocalResources.MainWindowRes.ConfigurationFileFilter8200;
                 dlg.CheckFileExists = true;
@@ -632,7 +632,7 @@ namespace Bravilio.Mvvm.Domain {
         /// </summary>
         /// <returns></returns>
         private bool CheckForConfigurationItemChanges() {
-            // True only when both lists are non-empty. Either list being empty skips loading.
+            // True only when both lists are non-empty.
             if((from ConfigPSListItem item in configLstOutputTextFormat.Items.Cast<ConfigPSListItem>()
                 where item.PSFontWeight != "Bold"
                 select item).ToList().Count > 0

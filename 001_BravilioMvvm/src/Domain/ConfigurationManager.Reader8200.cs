@@ -754,9 +754,9 @@ namespace Bravilio.Mvvm.Domain
                             contHex = false;
                         }
                         psCharString.Add(ps.Substring(ctr, 4));
-                        // The loop's own ctr++ adds one more, so the scan moves past the 4 matched
-                        // characters plus the one after them.
-                        ctr += 4;
+                        // The loop's own ctr++ adds one more, so the scan moves just past the 4
+                        // matched characters.
+                        ctr += 3;
                         continue;
                     }
                     else if ((ctr + 3) <= ps.Length && _dicConfigPS.ContainsValue(ps.Substring(ctr, 3)))
@@ -768,16 +768,16 @@ namespace Bravilio.Mvvm.Domain
                             contHex = false;
                         }
                         psCharString.Add(ps.Substring(ctr, 3));
-                        ctr += 3;
+                        ctr += 2;
                         continue;
                     }
                     else if ((ctr + 2) <= ps.Length)
                     {
                         string stng = string.Empty;
-                        // When a digit follows "/", the two characters after the slash are the
-                        // candidate, and the slash itself is dropped. Otherwise the slash and the
-                        // next character are the candidate.
-                        if (char.IsNumber(ps[ctr + 1]))
+                        // When a digit and one more character follow "/", the two characters after
+                        // the slash are the candidate, and the slash itself is dropped. Otherwise
+                        // the slash and the next character are the candidate.
+                        if (char.IsNumber(ps[ctr + 1]) && (ctr + 3) <= ps.Length)
                         {
                             stng = ps.Substring(ctr + 1, 2);
                         }
@@ -793,7 +793,9 @@ namespace Bravilio.Mvvm.Domain
                                 contHex = false;
                             }
                             psCharString.Add(stng);
-                            ctr += 2;
+                            // Past the 2 characters of a code taken with its slash, or the 3 of
+                            // a slash and two digits.
+                            ctr += stng.StartsWith(@"/") ? 1 : 2;
                             continue;
                         }
                         else if ((ctr + 1) <= ps.Length && _dicConfigPS.ContainsValue(ps.Substring(ctr, 2)))
@@ -817,7 +819,7 @@ namespace Bravilio.Mvvm.Domain
                             continue;
                         }
                     }
-                    else if ((ctr + 1) <= ps.Length && _dicConfigPS.ContainsValue(ps.Substring(ctr, 2)))
+                    else if ((ctr + 2) <= ps.Length && _dicConfigPS.ContainsValue(ps.Substring(ctr, 2)))
                     {
                         psCharString.Add(ps.Substring(ctr, 2));
                         ctr += 1;

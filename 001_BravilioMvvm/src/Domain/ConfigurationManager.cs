@@ -159,6 +159,11 @@ namespace Bravilio.Mvvm.Domain
 			return singleton;
 		}
 
+		/// <summary>
+		/// How many times a configuration query polls for the device's answer before it gives up.
+		/// </summary>
+		private const int ConfigReplyPolls = 50;
+
 		internal async Task LoadReaderConfigSettings8200(int valueNeededForSelectedIndex)
 		{
 			CodeDevice device = CurrentDeviceSingleton.Single;
@@ -166,14 +171,22 @@ namespace Bravilio.Mvvm.Domain
 			device.GetConfigSettings = true;
 			device.TerminalSendData("CFG");
 			// Polls the event every 100 ms and yields 200 ms between polls, so the UI thread stays
-			// responsive while the device answers "CFG". There is no timeout: if the event is
-			// never signalled, the method does not continue.
+			// responsive while the device answers "CFG". A device that gives no answer within
+			// ConfigReplyPolls polls (about 15 s) ends the wait: the query is reset and nothing
+			// is loaded.
+			int polls = 0;
 			while (!autoEvent.WaitOne(100))
 			{
+				if (++polls == ConfigReplyPolls)
+				{
+					configStngQuery = ConfigReaderStngQuery.None;
+					device.GetConfigSettings = false;
+					return;
+				}
 				await Task.Delay(200);
 			}
-			// Query state and the GetConfigSettings flag are reset only after the answer arrives,
-			// so incoming data is treated as configuration until then.
+			// Query state and the GetConfigSettings flag are reset only after the answer arrives
+			// or the wait ends, so incoming data is treated as configuration until then.
 			configStngQuery = ConfigReaderStngQuery.None;
 			device.GetConfigSettings = false;
 			ConfigUpdate8200ReaderCurrentCtrls();

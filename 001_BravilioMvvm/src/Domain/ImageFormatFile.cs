@@ -317,9 +317,9 @@ namespace Bravilio.Mvvm.Domain
             if (imgdata == null)
                 imgdata = new byte[0];
 
-            // A chunk whose length equals the current buffer length is not appended; the else
+            // A chunk that repeats the current buffer byte for byte is not appended; the else
             // branch below handles it instead. A chunk of 0 bytes changes nothing.
-            if (imgdata.Length != 0 && imgdata.Length != currentBuffer.Length)
+            if (imgdata.Length != 0 && !imgdata.AsSpan().SequenceEqual(currentBuffer))
             {
                 // Appending copies every byte through the enumerator. For example, a 4 MB buffer
                 // plus a 1 KB chunk costs 4,195,328 single-byte copies per call.
@@ -356,7 +356,7 @@ namespace Bravilio.Mvvm.Domain
                 #endregion aaa
             }
 
-            else if (imgdata.Length != 0 && imgdata.Length == currentBuffer.Length)
+            else if (imgdata.Length != 0 && imgdata.AsSpan().SequenceEqual(currentBuffer))
             {
                 /**
                  * block this specific case, when a file is to append with no change in data

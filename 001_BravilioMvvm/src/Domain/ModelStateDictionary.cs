@@ -146,11 +146,16 @@ public class ModelStateDictionary : Dictionary<string, ActionDescriptor>
     /// <inheritdoc cref="TryGetValue(string, out ActionDescriptor)"/>
     public new bool TryGetValue (string key, out ActionDescriptor value)
     {
-        // The value comes from parsing the key name, not from stored entries: "DataParsing" gives
-        // ActionDescriptor.DataParsing. A listed key that is not an enum name returns false.
+        // A listed key's value comes from parsing the key name: "DataParsing" gives
+        // ActionDescriptor.DataParsing. A listed key that is not an enum name returns false. Other
+        // keys give the value that Add stored for them.
         if(stateOptions.Contains(key))
         {
             return Enum.TryParse<ActionDescriptor>(key, out value);
+        }
+        else if(base.TryGetValue(key, out value))
+        {
+            return true;
         }
         else
         {

@@ -266,11 +266,17 @@ namespace Bravilio.Mvvm.Domain
 
             public int CompareTo(CodeDevice dev)
             {
-                // Parses the digits after the first three characters of each path, so every path
-                // must be at least three characters followed by an integer, or this throws. The
-                // method never returns 0, so two readers with the same number are never treated as
-                // equal. For paths "COM3" and "COM12", it compares 3 and 12 and returns -1.
-                return (Int32.Parse(this.path.Substring(3)) < Int32.Parse(dev.path.Substring(3)) ? -1 : 1);
+                // Compares the port numbers after the first three characters of each path: for
+                // "COM3" and "COM12" it compares 3 and 12 and returns -1, and equal numbers give 0.
+                // Numbered paths come before the others, which are compared as text.
+                bool numbered = Int32.TryParse(this.path.Length > 3 ? this.path.Substring(3) : string.Empty, out int port);
+                bool devNumbered = Int32.TryParse(dev.path.Length > 3 ? dev.path.Substring(3) : string.Empty, out int devPort);
+                if (numbered && devNumbered)
+                {
+                    return port.CompareTo(devPort);
+                }
+
+                return numbered != devNumbered ? (numbered ? -1 : 1) : string.CompareOrdinal(this.path, dev.path);
             }
         };
     }

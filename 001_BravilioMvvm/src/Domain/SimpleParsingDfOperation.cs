@@ -105,13 +105,13 @@ public class SimpleParsingDfOperation : NotifyPropertyChanged, IModel
     }
 
     /// <summary>
-    /// Only a builder of exactly one character is taken as a device name, and any other length
-    /// leaves the context unchanged. A single space trims to an empty name.
+    /// A non-empty builder is taken as the device name, trimmed; an empty one leaves the context
+    /// unchanged.
     /// </summary>
     public void UpdateWithBuilder(StringBuilder updater)
     {
         // looking for device name
-        if (updater.Length == 1)
+        if (updater.Length > 0)
         {
             var name = updater.ToString().Trim();
             currentOperationContext.DeviceName = name;

@@ -62,10 +62,10 @@ namespace Bravilio.Mvvm.Render
         /// <param name="currentConfiguration"></param>
         public RenderingComponent(System.Configuration.Configuration currentConfiguration) : this()
         {
-            // GetRenderFragment returns the builder itself, so the fragment is never null here;
-            // this constructor always marks a render as queued, and SetParametersAsync then
-            // applies parameters without rendering.
-            if (_componentRenderFragment != null)
+            // Only a component with no fragment to render is marked as queued, so that
+            // SetParametersAsync applies its parameters without rendering; otherwise the first
+            // SetParametersAsync renders.
+            if (_componentRenderFragment == null)
             {
                 _RenderEventQueued = true;
             }

@@ -2784,8 +2784,9 @@ namespace Bravilio.Mvvm.ViewModel
 
         /// <summary>
         /// Handles name changes from every listed reader. In the multi-reader view the event is
-        /// forwarded unchanged. Otherwise a non-firmware change is forwarded from a worker thread,
-        /// and a firmware change re-caches the reader and runs the post-upgrade steps.
+        /// forwarded unchanged. Otherwise a non-firmware change is forwarded from a worker thread
+        /// through the UI dispatcher, and a firmware change re-caches the reader and runs the
+        /// post-upgrade steps.
         /// </summary>
         private void CDVM_OnDeviceNameChange(object sender, bool FirmwareChange)
         {
@@ -2807,7 +2808,7 @@ namespace Bravilio.Mvvm.ViewModel
                         _pool.WaitOne();
                         if (sender is CodeDevice)
                         {
-                            Dispatcher.CurrentDispatcher.Invoke(() =>
+                            Application.Current.Dispatcher.Invoke(() =>
                             {
                                 this.OnDeviceNameChange?.Invoke(sender, FirmwareChange);
                             });
@@ -2820,7 +2821,7 @@ namespace Bravilio.Mvvm.ViewModel
                         // cleared.
                         if (this.CurrentDevice != null)
                         {
-                            Dispatcher.CurrentDispatcher.Invoke(() =>
+                            Application.Current.Dispatcher.Invoke(() =>
                             {
                                 this.OnDeviceNameChange?.Invoke(this.CurrentDevice, FirmwareChange);
                             });

@@ -3033,9 +3033,16 @@ namespace Bravilio.Mvvm.ViewModel
 
       // Waits for TerminalDataConfig to signal that the CFG response has arrived. WaitOne blocks
       // the calling thread for up to 100 ms on each pass, and Task.Delay yields between polls.
-      // There is no overall timeout, so a reader that never answers keeps this loop running.
+      // A reader that gives no answer within ConfigReplyPolls polls (about 15 s) ends the wait,
+      // and nothing is loaded.
+      int polls = 0;
       while (!ConfigAutoEvent.WaitOne(100))
       {
+        if (++polls == ConfigReplyPolls)
+        {
+          CurrentDevice.GetConfigSettings = false;
+          return;
+        }
         await Task.Delay(200);
       }
       // Prefix and suffix are queried only after the main CFG response, because both use the same
@@ -3057,6 +3064,11 @@ namespace Bravilio.Mvvm.ViewModel
     private ConfigReaderStngQuery configStngQuery;
 
     /// <summary>
+    /// How many times a configuration query polls for the reader's answer before it gives up.
+    /// </summary>
+    private const int ConfigReplyPolls = 50;
+
+    /// <summary>
     /// configStngQuery tells SaveConfigurationsFromUpdateBuffer how to read the next response. It
     /// must be set before each command and reset to None at the end; otherwise later responses
     /// would not be stored in CR82xxConfigCMDResponse.
@@ -3065,14 +3077,22 @@ namespace Bravilio.Mvvm.ViewModel
     {
       configStngQuery = ConfigReaderStngQuery.Prefix;
       CurrentDevice.TerminalSendData("CDOPGPX");
+      // As for CFG, a reader that does not answer within ConfigReplyPolls polls ends the query.
+      int polls = 0;
       while (!ConfigAutoEvent.WaitOne(100))
       {
+        if (++polls == ConfigReplyPolls)
+        {
+          configStngQuery = ConfigReaderStngQuery.None;
+          return;
+        }
         await Task.Delay(200);
       }
 
       configStngQuery = ConfigReaderStngQuery.Suffix;
       CurrentDevice.TerminalSendData("CDOPGSX");
-      while (!ConfigAutoEvent.WaitOne(100))
+      polls = 0;
+      while (!ConfigAutoEvent.WaitOne(100) && ++polls < ConfigReplyPolls)
       {
         await Task.Delay(200);
       }
@@ -3953,10 +3973,9 @@ namespace Bravilio.Mvvm.ViewModel
             }
 
             psList.Add(ps.Substring(addChars, 4));
-            // The for loop adds one more, so the scan resumes just past the matched value only
-            // when the match is longer than the step taken here. Changing these step sizes shifts
-            // every later token.
-            addChars = addChars + 4;
+            // The for loop adds one more, so each step is one less than the characters matched
+            // and the scan resumes just past the matched value.
+            addChars = addChars + 3;
             continue;
           }
 
@@ -3968,15 +3987,15 @@ namespace Bravilio.Mvvm.ViewModel
               settingValueConcat = false;
             }
             psList.Add(ps.Substring(addChars, 3));
-            addChars = addChars + 3;
+            addChars = addChars + 2;
             continue;
           }
 
           if (addChars + 2 <= ps.Length)
           {
-            // If a digit follows "/", the two characters after the slash are taken as a hex code
-            // without the slash, for example "/0D" gives "0D".
-            if (Char.IsNumber(ps[addChars + 1]))
+            // If a digit and one more character follow "/", the two characters after the slash
+            // are taken as a hex code without the slash, for example "/0D" gives "0D".
+            if (Char.IsNumber(ps[addChars + 1]) && addChars + 3 <= ps.Length)
             {
               tempStr = ps.Substring(addChars + 1, 2);
             }
@@ -3993,7 +4012,8 @@ namespace Bravilio.Mvvm.ViewModel
                 settingValueConcat = false;
               }
               psList.Add(tempStr);
-              addChars = addChars + 2;
+              // A code taken with its slash is 2 characters, a slash and two digits are 3.
+              addChars = addChars + (tempStr.StartsWith("/") ? 1 : 2);
               continue;
             }
 

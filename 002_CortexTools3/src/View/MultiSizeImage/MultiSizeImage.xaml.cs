@@ -510,7 +510,7 @@ namespace CortexTools3.View.MultiSizeImage
         {
             Uri frameSource = null;
 
-            if (Uri.TryCreate(@"package,,,/Blank.png", UriKind.Relative, out frameSource))
+            if (Uri.TryCreate(@"pack://application:,,,/Blank.png", UriKind.Absolute, out frameSource))
             {
                 BitmapImage bi = new BitmapImage();
                 bi.BeginInit();
