@@ -356,7 +356,7 @@ namespace Bravilio.Mvvm.Domain
                 #endregion aaa
             }
 
-            else if (imgdata.Length != 0 && imgdata.AsSpan().SequenceEqual(currentBuffer))
+            else if (imgdata.Length != 0)
             {
                 /**
                  * block this specific case, when a file is to append with no change in data

@@ -276,7 +276,12 @@ namespace Bravilio.Mvvm.Domain
                     return port.CompareTo(devPort);
                 }
 
-                return numbered != devNumbered ? (numbered ? -1 : 1) : string.CompareOrdinal(this.path, dev.path);
+                if (numbered != devNumbered)
+                {
+                    return numbered ? -1 : 1;
+                }
+
+                return string.CompareOrdinal(this.path, dev.path);
             }
         };
     }
